@@ -1,0 +1,6 @@
+namespace GarroZa
+{
+    public class Settings
+    {
+    }
+}

@@ -1,0 +1,29 @@
+namespace GarroZa
+{
+    /// <summary>
+    /// Main gameplay state.
+    /// </summary>
+    public class GameplayState : State<Application>
+    {
+        public override void Enter(Application owner)
+        {
+            owner.ResetSubsystems();
+            owner.LoadLevelAssets("Content/Levels/level_test.xml");
+        }
+
+        public override void Update(Application owner, float elapsedTime)
+        {
+            // Handle key events.
+            if (Root.Instance.InputManager.GetActionState(owner.PauseHandle) == InputState.Down)
+            {
+                // Pause & change state to paused
+                Root.Instance.Executor.Paused = true;
+
+                // Do this last
+                owner.FSM.ChangeState(owner.GetPausedState());
+            }
+
+            Root.Instance.Collision.Update(elapsedTime);
+        }
+    }
+}
