@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Microsoft.Xna.Framework.Input.Touch;
 using BRARATIA;
 using GarroZa;
 using Microsoft.Xna.Framework;

@@ -12,6 +12,7 @@ namespace BRARATIA
 
         public override void Update(Application owner, float elapsedTime)
         {
+            Root.Instance.Collision.Update(elapsedTime);
             ((BRARATIAApplication)owner).MainScreen.Update(elapsedTime);
             if (Root.Instance.InputManager.GetActionState(m_quitHandle) == InputManager.ActionState.Pressed)
             {

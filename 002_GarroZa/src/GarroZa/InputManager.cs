@@ -32,7 +32,9 @@ namespace GarroZa
 			/// <summary>
 			/// The action hasn't been bound or activated this frame.
 			/// </summary>
-			None
+			None,
+			// Names the callers use: a one-time press is Tap, a held action is Hold.
+			Pressed = Tap, Released = Tap, Pushed = Hold, DOWN = Hold
 		}
 		/// <summary>
 		/// Represents a possible mouse button/action

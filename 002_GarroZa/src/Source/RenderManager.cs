@@ -20,6 +20,7 @@ namespace GarroZa
 
     public enum DetailLevel
     {
+        Off,
         Low,
         Medium,
         High
