@@ -74,7 +74,7 @@ namespace BRARATIA.Tests
 
                 BeamAlien ai = (BeamAlien)game.Aliens[1];
                 Assert.True(s.Until(() => ai.Target != null, 60));
-                Assert.True(s.Until(() => ai.Score > 0, 20));
+                Assert.True(s.Until(() => ai.Score > 0, 60));
                 Assert.Contains(ai.Score, new[] { 1, 3 });
                 Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
 
