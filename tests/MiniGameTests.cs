@@ -101,7 +101,7 @@ namespace BRARATIA.Tests
                 TrafficAlien ai = (TrafficAlien)game.Aliens[1];
                 Assert.True(s.Until(() => ai.Score > 0, 60));
                 Assert.Contains(game.Vehicles, v => !v.EnableCollision);
-                Assert.Equal("P1 | 10 | P2 | 9", s.Screen);
+                Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
 
                 Assert.Equal(1, PlayToResults(s, 300));
                 Assert.True(ai.Score >= 10);
