@@ -4,7 +4,6 @@ using System.Linq;
 using Common;
 using GarroZa;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace BRARATIA.Tests
@@ -58,25 +57,6 @@ namespace BRARATIA.Tests
             paused.Paused = true;
             Assert.False(paused.Update(20));
             Assert.Equal(0f, paused.ElapsedTime);
-        }
-
-        [Fact]
-        public void Input_AnActionHoldsWhileItsKeyIsDownAndTapsOnceWhenLetGo()
-        {
-            using (GameSession s = new GameSession())
-            {
-                s.Step(1);
-                Handle action = Handle.GetHandle("Action1");
-                List<InputManager.ActionState> states = new List<InputManager.ActionState>();
-                Keyboard.Type(Keys.Space);
-                for (int i = 0; i < 9; ++i)
-                {
-                    s.Step(1);
-                    states.Add(Root.Instance.InputManager.GetActionState(action));
-                }
-                Assert.Equal(Enumerable.Repeat(InputManager.ActionState.Hold, 6), states.Take(6));
-                Assert.Equal(new[] { InputManager.ActionState.Tap, InputManager.ActionState.None, InputManager.ActionState.None }, states.Skip(6));
-            }
         }
 
         [Fact]

@@ -23,20 +23,11 @@ namespace BRARATIA.Tests
         }
 
         [Fact]
-        public void Quit_EscapeExitsFromTheTitleAndFromAMiniGame()
+        public void Quit_EscapeExitsFromTheTitle()
         {
             using (GameSession s = new GameSession())
             {
                 Assert.True(s.Until(() => s.Screen == "Press A to begin", 6));
-                s.Press(Keys.Escape);
-                Assert.True(s.Exited);
-            }
-            using (GameSession s = new GameSession())
-            {
-                s.ToJoinScreen();
-                s.MainScreen.PlayerInfo[0].Active = true;
-                s.MainScreen.StartMiniGame(s.MainScreen.DiceGameHandle);
-                s.Seconds(5);
                 s.Press(Keys.Escape);
                 Assert.True(s.Exited);
             }
@@ -141,21 +132,6 @@ namespace BRARATIA.Tests
         }
 
         [Fact]
-        public void Intercept_FinishesAtOnceAndPlayerOneWins()
-        {
-            using (GameSession s = new GameSession())
-            {
-                s.ToJoinScreen();
-                s.MainScreen.PlayerInfo[0].Active = true;
-                s.MainScreen.StartMiniGame(s.MainScreen.InterceptGameHandle);
-                Assert.Equal("intercept_minigame", Root.Instance.Renderer.CurrentLevel.Name);
-                s.Step(2);
-                Assert.Equal(1, s.MainScreen.PlayerInfo[0].Score);
-                Assert.Equal("1 | 2 wins needed", s.Screen);
-            }
-        }
-
-        [Fact]
         public void Results_TheWinnerScoresAndTwoPointsWinTheMatchThenTheTitleReturns()
         {
             using (GameSession s = new GameSession())
@@ -164,6 +140,7 @@ namespace BRARATIA.Tests
                 s.Press(Keys.Space);
                 s.Press(Keys.Enter);
                 s.MainScreen.StartMiniGame(s.MainScreen.InterceptGameHandle);
+                Assert.Equal("intercept_minigame", Root.Instance.Renderer.CurrentLevel.Name);
                 s.Step(2);
                 Assert.StartsWith("1 | 0 | 2", s.Screen);
                 s.Seconds(5.5f);

@@ -41,11 +41,15 @@ namespace BRARATIA.Tests
                 DiceAlien player = (DiceAlien)game.Aliens[0];
                 Assert.Equal("P1 | 250 | P2 | 250", s.Screen);
 
+                s.Press(Keys.Space);
+                float early = 250 - player.Human.Health;
                 Assert.True(s.Until(() => player.PowerSprite.Visible, 3));
                 s.Press(Keys.Space);
-                Assert.InRange(250 - player.Human.Health, 8f, 10f);
+                float full = 250 - early - player.Human.Health;
+                Assert.InRange(full, 8f, 10f);
+                Assert.InRange(early, 0f, full / 2);
                 s.Seconds(0.5f);
-                Assert.StartsWith("P1 | 24", s.Screen);
+                Assert.StartsWith("P1 | " + (int)player.Human.Health + " |", s.Screen);
 
                 s.Seconds(5);
                 DiceAlien ai = (DiceAlien)game.Aliens[1];
@@ -73,9 +77,33 @@ namespace BRARATIA.Tests
                 Assert.False(player.CanFire);
 
                 BeamAlien ai = (BeamAlien)game.Aliens[1];
-                Assert.True(s.Until(() => ai.Target != null, 60));
-                Assert.True(s.Until(() => ai.Score > 0, 60));
-                Assert.Contains(ai.Score, new[] { 1, 3 });
+                BeamCow cow = null;
+                while (cow == null)
+                {
+                    game.SpawnRandomTarget();
+                    cow = game.Targets.OfType<BeamCow>().FirstOrDefault();
+                }
+                // the AI seeks the cow; each point a saucer gets is what it beamed up: a human 1, a cow 3
+                int[] scores = { player.Score, ai.Score };
+                BeamTarget[] beamed = { player.Target, ai.Target };
+                bool cowScored = false, humanScored = false;
+                Assert.True(s.Until(() =>
+                {
+                    for (int i = 0; i < 2; ++i)
+                    {
+                        BeamAlien alien = (BeamAlien)game.Aliens[i];
+                        if (alien.Score != scores[i])
+                        {
+                            Assert.Equal(scores[i] + (beamed[i] is BeamCow ? 3 : 1), alien.Score);
+                            cowScored |= beamed[i] is BeamCow;
+                            humanScored |= beamed[i] is BeamHuman;
+                            scores[i] = alien.Score;
+                        }
+                        beamed[i] = alien.Target ?? beamed[i];
+                    }
+                    ai.AISeekTarget = cow.Active ? cow : ai.AISeekTarget;
+                    return cowScored && humanScored;
+                }, 60));
                 Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
 
                 Assert.Equal(1, PlayToResults(s, 300));

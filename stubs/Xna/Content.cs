@@ -1,6 +1,6 @@
 // Stands in for XNA Framework 3.1 (Microsoft.Xna.Framework.Content): the content manager.
 // Does: Load<T>(name) needs the file "<RootDirectory>/<name>.xnb" (relative to the working directory; a missing one throws
-//   ContentLoadException, as in XNA) and returns a blank asset of T, the same object again for the same name:
+//   FileNotFoundException, as XNA throws on a missing asset) and returns a blank asset of T, the same object again for the same name:
 //   Texture/Texture2D (1x1), Effect (any technique/parameter name usable), SpriteFont, Model (no meshes).
 //   A Model's Tag is null for an empty file; otherwise the file is, in one plain form:
 //     line 1: the assembly-qualified type name of the Tag, e.g. "GarroZa.SkinningData, GarroZa"
@@ -16,15 +16,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.Content
 {
-    /// <summary>
-    /// Thrown when an asset can't be loaded.
-    /// </summary>
-    public class ContentLoadException : Exception
-    {
-        public ContentLoadException(string message) : base(message) { }
-        public ContentLoadException(string message, Exception innerException) : base(message, innerException) { }
-    }
-
     /// <summary>
     /// Loads (blank) assets from the content folder.
     /// </summary>
@@ -52,7 +43,7 @@ namespace Microsoft.Xna.Framework.Content
             string path = Path.Combine(m_rootDirectory, assetName.Replace('\\', '/') + ".xnb");
             if (!File.Exists(path))
             {
-                throw new ContentLoadException("Error loading \"" + assetName + "\". File not found: " + path);
+                throw new FileNotFoundException("Error loading \"" + assetName + "\". File not found.", path);
             }
 
             Type type = typeof(T);
@@ -74,7 +65,7 @@ namespace Microsoft.Xna.Framework.Content
             }
             else
             {
-                throw new ContentLoadException("Error loading \"" + assetName + "\". Can't load assets of type " + type.FullName + ".");
+                throw new NotSupportedException("Error loading \"" + assetName + "\". Can't load assets of type " + type.FullName + ".");
             }
             m_loaded[assetName] = asset;
             return (T)asset;
@@ -103,7 +94,7 @@ namespace Microsoft.Xna.Framework.Content
             }
             catch (Exception e)
             {
-                throw new ContentLoadException("Error loading \"" + assetName + "\". Invalid model tag in " + path + ": " + e.Message, e);
+                throw new InvalidDataException("Error loading \"" + assetName + "\". Invalid model tag in " + path + ": " + e.Message, e);
             }
         }
     }

@@ -14,20 +14,14 @@ using Microsoft.Xna.Framework.Input;
 namespace Microsoft.Xna.Framework
 {
     /// <summary>
-    /// Time of the current step: always one fixed step (TargetElapsedTime) of game time.
+    /// Time of the current step: always one fixed step (1/60 s) of game time.
     /// </summary>
     public class GameTime
     {
-        private TimeSpan m_totalGameTime;
         private TimeSpan m_elapsedGameTime;
 
-        internal GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime)
-        {
-            m_totalGameTime = totalGameTime;
-            m_elapsedGameTime = elapsedGameTime;
-        }
+        internal GameTime(TimeSpan elapsedGameTime) { m_elapsedGameTime = elapsedGameTime; }
 
-        public TimeSpan TotalGameTime { get { return m_totalGameTime; } }
         public TimeSpan ElapsedGameTime { get { return m_elapsedGameTime; } }
     }
 
@@ -41,24 +35,21 @@ namespace Microsoft.Xna.Framework
 
         private ContentManager m_content = new ContentManager();
         private GraphicsDeviceManager m_graphics;
-        private TimeSpan m_targetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
-        private TimeSpan m_totalGameTime = TimeSpan.Zero;
-        private bool m_isFixedTimeStep = true;
-        private bool m_isMouseVisible;
+        /// <summary>XNA's fixed step: 60 Update steps a second.</summary>
+        private static readonly TimeSpan s_targetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+
         private bool m_initialized;
         private bool m_exiting;
 
         /// <summary>Raised once, when Exit() is called.</summary>
         public event EventHandler Exiting;
 
-        public ContentManager Content { get { return m_content; } set { m_content = value; } }
-        public bool IsMouseVisible { get { return m_isMouseVisible; } set { m_isMouseVisible = value; } }
-        public TimeSpan TargetElapsedTime { get { return m_targetElapsedTime; } set { m_targetElapsedTime = value; } }
-        /// <summary>Steps are always fixed here; the flag is kept for callers that set it.</summary>
-        public bool IsFixedTimeStep { get { return m_isFixedTimeStep; } set { m_isFixedTimeStep = value; } }
+        public ContentManager Content { get { return m_content; } }
+        /// <summary>No window, no pointer: accepted, not kept.</summary>
+        public bool IsMouseVisible { set { } }
 
         /// <summary>Set by the GraphicsDeviceManager created for this game.</summary>
-        internal GraphicsDeviceManager GraphicsManager { get { return m_graphics; } set { m_graphics = value; } }
+        internal GraphicsDeviceManager GraphicsManager { set { m_graphics = value; } }
 
         protected virtual void Initialize() { LoadContent(); }
         protected virtual void LoadContent() { }
@@ -66,7 +57,7 @@ namespace Microsoft.Xna.Framework
         protected virtual void Draw(GameTime gameTime) { }
 
         /// <summary>
-        /// Runs the game in real time at TargetElapsedTime per step until Exit() is called.
+        /// Runs the game in real time, one fixed step at a time, until Exit() is called.
         /// </summary>
         public void Run()
         {
@@ -82,7 +73,7 @@ namespace Microsoft.Xna.Framework
             {
                 EnsureInitialized();
                 Stopwatch clock = Stopwatch.StartNew();
-                TimeSpan due = m_targetElapsedTime;
+                TimeSpan due = s_targetElapsedTime;
                 while (!m_exiting)
                 {
                     TimeSpan now = clock.Elapsed;
@@ -95,12 +86,12 @@ namespace Microsoft.Xna.Framework
                     while (now >= due && steps < MaxCatchUpSteps && !m_exiting)
                     {
                         DoUpdate();
-                        due += m_targetElapsedTime;
+                        due += s_targetElapsedTime;
                         steps++;
                     }
                     if (now >= due)
                     {
-                        due = now + m_targetElapsedTime;
+                        due = now + s_targetElapsedTime;
                     }
                     if (!m_exiting)
                     {
@@ -162,13 +153,12 @@ namespace Microsoft.Xna.Framework
         private void DoUpdate()
         {
             Keyboard.NextFrame();
-            m_totalGameTime += m_targetElapsedTime;
-            Update(new GameTime(m_totalGameTime, m_targetElapsedTime));
+            Update(new GameTime(s_targetElapsedTime));
         }
 
         private void DoDraw()
         {
-            Draw(new GameTime(m_totalGameTime, m_targetElapsedTime));
+            Draw(new GameTime(s_targetElapsedTime));
             if (m_graphics != null)
             {
                 m_graphics.GraphicsDevice.Present();
@@ -184,10 +174,6 @@ namespace Microsoft.Xna.Framework
         private GraphicsDevice m_device = new GraphicsDevice();
         private int m_preferredBackBufferWidth = 800;
         private int m_preferredBackBufferHeight = 600;
-        private bool m_isFullScreen;
-        private bool m_preferMultiSampling;
-        private ShaderProfile m_minimumVertexShaderProfile;
-        private ShaderProfile m_minimumPixelShaderProfile;
 
         public GraphicsDeviceManager(Game game)
         {
@@ -199,12 +185,13 @@ namespace Microsoft.Xna.Framework
         }
 
         public GraphicsDevice GraphicsDevice { get { return m_device; } }
-        public bool IsFullScreen { get { return m_isFullScreen; } set { m_isFullScreen = value; } }
-        public int PreferredBackBufferWidth { get { return m_preferredBackBufferWidth; } set { m_preferredBackBufferWidth = value; } }
-        public int PreferredBackBufferHeight { get { return m_preferredBackBufferHeight; } set { m_preferredBackBufferHeight = value; } }
-        public bool PreferMultiSampling { get { return m_preferMultiSampling; } set { m_preferMultiSampling = value; } }
-        public ShaderProfile MinimumVertexShaderProfile { get { return m_minimumVertexShaderProfile; } set { m_minimumVertexShaderProfile = value; } }
-        public ShaderProfile MinimumPixelShaderProfile { get { return m_minimumPixelShaderProfile; } set { m_minimumPixelShaderProfile = value; } }
+        public int PreferredBackBufferWidth { set { m_preferredBackBufferWidth = value; } }
+        public int PreferredBackBufferHeight { set { m_preferredBackBufferHeight = value; } }
+        /// <summary>No window and no shaders: these are accepted, not kept.</summary>
+        public bool IsFullScreen { set { } }
+        public bool PreferMultiSampling { set { } }
+        public ShaderProfile MinimumVertexShaderProfile { set { } }
+        public ShaderProfile MinimumPixelShaderProfile { set { } }
 
         /// <summary>Gives the device the preferred back-buffer size (also done when the game starts).</summary>
         public void ApplyChanges()

@@ -49,8 +49,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public static bool operator ==(DisplayMode a, DisplayMode b) { return a.m_width == b.m_width && a.m_height == b.m_height && a.m_format == b.m_format; }
         public static bool operator !=(DisplayMode a, DisplayMode b) { return !(a == b); }
-        public override bool Equals(object obj) { return obj is DisplayMode && this == (DisplayMode)obj; }
-        public override int GetHashCode() { return m_width ^ (m_height << 16); }
     }
 
     /// <summary>
@@ -120,22 +118,17 @@ namespace Microsoft.Xna.Framework.Graphics
     }
 
     /// <summary>
-    /// 3.1 render states: kept, never used.
+    /// 3.1 render states: accepted, not kept, except the one the engine reads back.
     /// </summary>
     public class RenderState
     {
-        private bool m_alphaBlendEnable;
-        private Blend m_sourceBlend = Blend.One;
-        private Blend m_destinationBlend;
-        private CullMode m_cullMode = CullMode.CullCounterClockwiseFace;
-        private bool m_depthBufferEnable = true;
         private bool m_depthBufferWriteEnable = true;
 
-        public bool AlphaBlendEnable { get { return m_alphaBlendEnable; } set { m_alphaBlendEnable = value; } }
-        public Blend SourceBlend { get { return m_sourceBlend; } set { m_sourceBlend = value; } }
-        public Blend DestinationBlend { get { return m_destinationBlend; } set { m_destinationBlend = value; } }
-        public CullMode CullMode { get { return m_cullMode; } set { m_cullMode = value; } }
-        public bool DepthBufferEnable { get { return m_depthBufferEnable; } set { m_depthBufferEnable = value; } }
+        public bool AlphaBlendEnable { set { } }
+        public Blend SourceBlend { set { } }
+        public Blend DestinationBlend { set { } }
+        public CullMode CullMode { set { } }
+        public bool DepthBufferEnable { set { } }
         public bool DepthBufferWriteEnable { get { return m_depthBufferWriteEnable; } set { m_depthBufferWriteEnable = value; } }
     }
 
@@ -165,12 +158,12 @@ namespace Microsoft.Xna.Framework.Graphics
         private int m_x, m_y, m_width, m_height;
         private float m_minDepth, m_maxDepth;
 
-        public int X { get { return m_x; } set { m_x = value; } }
-        public int Y { get { return m_y; } set { m_y = value; } }
-        public int Width { get { return m_width; } set { m_width = value; } }
-        public int Height { get { return m_height; } set { m_height = value; } }
-        public float MinDepth { get { return m_minDepth; } set { m_minDepth = value; } }
-        public float MaxDepth { get { return m_maxDepth; } set { m_maxDepth = value; } }
+        public int X { set { m_x = value; } }
+        public int Y { set { m_y = value; } }
+        public int Width { set { m_width = value; } }
+        public int Height { set { m_height = value; } }
+        public float MinDepth { set { m_minDepth = value; } }
+        public float MaxDepth { set { m_maxDepth = value; } }
 
         /// <summary>On Windows the whole viewport is title safe.</summary>
         public Rectangle TitleSafeArea { get { return new Rectangle(m_x, m_y, m_width, m_height); } }
@@ -199,8 +192,6 @@ namespace Microsoft.Xna.Framework.Graphics
         private PresentationParameters m_presentationParameters = new PresentationParameters();
         private RenderState m_renderState = new RenderState();
         private VertexStreamCollection m_vertices = new VertexStreamCollection();
-        private VertexDeclaration m_vertexDeclaration;
-        private IndexBuffer m_indices;
         private Viewport m_viewport;
         private List<string> m_frameStrings = new List<string>();
         private string m_lastPrinted;
@@ -210,8 +201,9 @@ namespace Microsoft.Xna.Framework.Graphics
         public PresentationParameters PresentationParameters { get { return m_presentationParameters; } }
         public RenderState RenderState { get { return m_renderState; } }
         public VertexStreamCollection Vertices { get { return m_vertices; } }
-        public VertexDeclaration VertexDeclaration { get { return m_vertexDeclaration; } set { m_vertexDeclaration = value; } }
-        public IndexBuffer Indices { get { return m_indices; } set { m_indices = value; } }
+        /// <summary>Nothing is drawn: the vertex format and indices are accepted, not kept.</summary>
+        public VertexDeclaration VertexDeclaration { set { } }
+        public IndexBuffer Indices { set { } }
         public Viewport Viewport { get { return m_viewport; } set { m_viewport = value; } }
 
         /// <summary>Sizes the back buffer and the full viewport.</summary>
@@ -289,16 +281,9 @@ namespace Microsoft.Xna.Framework.Graphics
     }
 
     /// <summary>
-    /// Base of the render targets (3.1: not a texture).
-    /// </summary>
-    public abstract class RenderTarget
-    {
-    }
-
-    /// <summary>
     /// A 2D render target; its texture is blank.
     /// </summary>
-    public class RenderTarget2D : RenderTarget
+    public class RenderTarget2D
     {
         private Texture2D m_texture;
 

@@ -25,14 +25,13 @@ namespace Microsoft.Xna.Framework
 namespace Microsoft.Xna.Framework.Input
 {
     /// <summary>
-    /// Keys, with XNA's (Windows virtual-key) values; these equal the System.ConsoleKey values of the same keys.
+    /// The keys the game and engine bind, with XNA's (Windows virtual-key) values; these equal the System.ConsoleKey values of the same keys.
     /// </summary>
     public enum Keys
     {
         Enter = 13, Escape = 27, Space = 32,
         Left = 37, Up = 38, Right = 39, Down = 40,
-        D0 = 48, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        A = 65, D = 68, P = 80, S = 83, W = 87,
         LeftControl = 162, RightAlt = 165,
     }
 

@@ -72,8 +72,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator /(Vector3 v, float s) { return new Vector3(v.X / s, v.Y / s, v.Z / s); }
         public static bool operator ==(Vector3 a, Vector3 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-        public override bool Equals(object obj) { return obj is Vector3 && this == (Vector3)obj; }
-        public override int GetHashCode() { return ToNumerics().GetHashCode(); }
     }
 
     /// <summary>
@@ -189,8 +187,6 @@ namespace Microsoft.Xna.Framework
         public static Matrix operator *(Matrix a, Matrix b) { return From(a.ToNumerics() * b.ToNumerics()); }
         public static bool operator ==(Matrix a, Matrix b) { return a.ToNumerics() == b.ToNumerics(); }
         public static bool operator !=(Matrix a, Matrix b) { return !(a == b); }
-        public override bool Equals(object obj) { return obj is Matrix && this == (Matrix)obj; }
-        public override int GetHashCode() { return ToNumerics().GetHashCode(); }
     }
 
     /// <summary>
@@ -216,7 +212,7 @@ namespace Microsoft.Xna.Framework
     }
 
     /// <summary>
-    /// A sphere, as XNA builds it from points.
+    /// A sphere, built from points.
     /// </summary>
     public struct BoundingSphere
     {
@@ -226,7 +222,8 @@ namespace Microsoft.Xna.Framework
         public BoundingSphere(Vector3 center, float radius) { Center = center; Radius = radius; }
 
         /// <summary>
-        /// XNA's fit: the sphere over the widest pair of axis extremes, grown (Ritter) until it holds every point.
+        /// Ritter's fit: the sphere over the widest pair of axis extremes (on equal spans X before Y before Z),
+        /// grown until it holds every point.
         /// </summary>
         public static BoundingSphere CreateFromPoints(IEnumerable<Vector3> points)
         {
@@ -333,8 +330,8 @@ namespace Microsoft.Xna.Framework
 
         private static byte ToByte(float value) { return (byte)Math.Round(MathHelper.Clamp(value, 0f, 1f) * 255f); }
 
-        public byte R { get { return m_r; } set { m_r = value; } }
-        public byte A { get { return m_a; } set { m_a = value; } }
+        public byte R { get { return m_r; } }
+        public byte A { set { m_a = value; } }
 
         public static Color Black { get { return new Color(0, 0, 0, 255); } }
         public static Color White { get { return new Color(255, 255, 255, 255); } }
