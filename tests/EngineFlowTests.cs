@@ -39,6 +39,7 @@ namespace BRARATIA.Tests
                 Assert.Contains("Start Game", s.Screen);
                 s.Press(Keys.Enter);
                 Assert.Equal("level_test", Root.Instance.Renderer.CurrentLevel.Name);
+                LevelDesc level = Root.Instance.Renderer.CurrentLevel;
 
                 s.Press(Keys.P);
                 Assert.True(Root.Instance.Executor.Paused);
@@ -46,7 +47,7 @@ namespace BRARATIA.Tests
                 Assert.True(Root.Instance.Executor.Paused);
                 s.Press(Keys.P);
                 Assert.False(Root.Instance.Executor.Paused);
-                Assert.Equal("level_test", Root.Instance.Renderer.CurrentLevel.Name);
+                Assert.Same(level, Root.Instance.Renderer.CurrentLevel);
             }
         }
 

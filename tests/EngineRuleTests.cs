@@ -4,6 +4,7 @@ using System.Linq;
 using Common;
 using GarroZa;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace BRARATIA.Tests
@@ -57,6 +58,11 @@ namespace BRARATIA.Tests
             paused.Paused = true;
             Assert.False(paused.Update(20));
             Assert.Equal(0f, paused.ElapsedTime);
+
+            // paused on the frame after a wrap: no more wraps while paused
+            Assert.True(repeating.Update(10));
+            repeating.Paused = true;
+            Assert.Equal(new[] { false, false }, new[] { 6f, 6f }.Select(t => repeating.Update(t)));
         }
 
         [Fact]
@@ -79,14 +85,20 @@ namespace BRARATIA.Tests
             Assert.Equal(0.2f, player.CurrentTimeNormalized, 3);
         }
 
-        [Fact]
-        public void Collision_ASphereMovingIntoALevelTriangleHitsItAndOneMovingAwayDoesNot()
+        /// <summary>A level triangle lying flat at y = 0 around the origin.</summary>
+        private static Triangle Floor()
         {
             Vertex v0 = new Vertex(), v1 = new Vertex(), v2 = new Vertex();
             v0.Position = new Vector3(-5, 0, -5);
             v1.Position = new Vector3(5, 0, -5);
             v2.Position = new Vector3(0, 0, 5);
-            Triangle floor = Triangle.CreateTriangle(v0, v1, v2);
+            return Triangle.CreateTriangle(v0, v1, v2);
+        }
+
+        [Fact]
+        public void Collision_ASphereMovingIntoALevelTriangleHitsItAndOneMovingAwayDoesNot()
+        {
+            Triangle floor = Floor();
             Assert.Equal(Vector3.Up, floor.FaceNormal);
             Collision collision = new Collision(false);
             Vector3 spherePoint = Vector3.Zero, triPoint = Vector3.Zero;
@@ -100,10 +112,98 @@ namespace BRARATIA.Tests
             Assert.True(away.Time < 0);
             CollisionResult beside = collision.IntersectSphereTriangle(new CollisionSphere(new Vector3(20, 1.5f, 0), 1), floor, new Vector3(0, -1, 0), ref spherePoint, ref triPoint);
             Assert.True(beside.Time < 0 || beside.Time > 1);
+
+            // twice as fast: half the time, the same contact
+            CollisionResult fast = collision.IntersectSphereTriangle(new CollisionSphere(new Vector3(0, 1.5f, 0), 1), floor, new Vector3(0, -2, 0), ref spherePoint, ref triPoint);
+            Assert.Equal(0.25f, fast.Time, 3);
+            Assert.Equal(1f, fast.Position.Y, 3);
+
+            // a still sphere (the static tests pass no velocity) touches the floor it sits in, and not one below it
+            CollisionResult still = collision.IntersectSphereTriangle(new CollisionSphere(new Vector3(0, 0.5f, 0), 1), floor, Vector3.Zero, ref spherePoint, ref triPoint);
+            Assert.Equal(0f, still.Time);
+            CollisionResult above = collision.IntersectSphereTriangle(new CollisionSphere(new Vector3(0, 1.5f, 0), 1), floor, Vector3.Zero, ref spherePoint, ref triPoint);
+            Assert.True(above.Time < 0);
         }
 
         [Fact]
-        public void Executor_SpawnsALevelEntityOnTimeRespawnsItAndWaitsWhilePaused()
+        public void Collision_BoxesAndSpheresMeetWhenOneMovesIntoAnotherOrSitsInALevelTriangle()
+        {
+            Triangle floor = Floor();
+            Collision collision = new Collision(false);
+            collision.LevelCollision = new List<Triangle> { floor };
+
+            // the static box test: a box sitting in the floor is embedded
+            Common.BoundingBox box = new Common.BoundingBox();
+            box.Set(new Vector3(-0.5f, -0.3f, -0.5f), new Vector3(0.5f, 0.7f, 0.5f));
+            CollisionResult sitting = collision.IntersectBoxTriangle(box, new Vector3(0, 0.2f, 0), Vector3.Zero, floor);
+            Assert.Equal(0f, sitting.Time);
+            Assert.True(sitting.Embedded);
+
+            // a box moving along +X into a still one meets it halfway through the step
+            Common.BoundingBox still = new Common.BoundingBox(), moving = new Common.BoundingBox();
+            still.Set(new Vector3(0, 0, 0), new Vector3(1, 1, 1));
+            moving.Set(new Vector3(-3, 0, 0), new Vector3(-2, 1, 1));
+            CollisionResult[] boxes = collision.IntersectBoxBox(still, new Vector3(0.5f), Vector3.Zero, moving, new Vector3(-2.5f, 0.5f, 0.5f), new Vector3(4, 0, 0));
+            Assert.Equal(0.5f, boxes[0].Time, 3);
+
+            // a sphere moving toward a still one: they touch after three of its four units
+            CollisionResult[] spheres = collision.IntersectSphereSphere(new CollisionSphere(Vector3.Zero, 1), new Vector3(4, 0, 0), new CollisionSphere(new Vector3(5, 0, 0), 1), Vector3.Zero);
+            Assert.Equal(0.75f, spheres[0].Time, 3);
+            Assert.Equal(3f, spheres[0].Position.X, 3);
+            Assert.Equal(5f, spheres[1].Position.X, 3);
+        }
+
+        [Fact]
+        public void QuadTree_FindsTrianglesInEveryQuadrantAQuerySphereReaches()
+        {
+            Vertex v = new Vertex();
+            Triangle inCorner = Triangle.CreateTriangle(v, v, v);
+            Triangle onEdge = Triangle.CreateTriangle(v, v, v);
+            QuadTree tree = QuadTree.PreAllocate(Vector2.Zero, 8, 3);
+            tree.InsertTriangle(inCorner, new CollisionSphere(new Vector3(1, 1, 0), 0.5f));
+            tree.InsertTriangle(onEdge, new CollisionSphere(new Vector3(0.1f, 5, 0), 1));
+
+            // centered in another quadrant, reaching over both axes
+            List<Triangle> found = new List<Triangle>();
+            tree.GetTriangles(new CollisionSphere(new Vector3(-0.2f, -0.2f, 0), 2), ref found);
+            Assert.Contains(inCorner, found);
+
+            // a triangle over the X axis is found from the other side of it
+            found.Clear();
+            tree.GetTriangles(new CollisionSphere(new Vector3(-0.5f, 5, 0), 0.3f), ref found);
+            Assert.Contains(onEdge, found);
+            Assert.DoesNotContain(inCorner, found);
+        }
+
+        [Fact]
+        public void Camera_MovesAtItsSpeedWhenPitchedAndSplitsItsViewBeyondTheNearPlane()
+        {
+            Camera camera = new Camera();
+            camera.LookAt(new Vector3(0, 10, -10));
+            camera.Move(1, 0, 0, 1);
+            Assert.Equal(camera.MoveSpeed, camera.Position.Length(), 3);
+            camera.Move(-1, 1, 0, 1);
+            Assert.Equal(camera.MoveSpeed, camera.Position.Length(), 3);
+
+            camera.NearPlane = 1;
+            camera.FarPlane = 100;
+            camera.CalculateSplitsAndCropMatrices(Matrix.CreateLookAt(new Vector3(0, 50, 0), Vector3.Zero, Vector3.Forward));
+            Assert.True(camera.SplitDepths[0] > camera.NearPlane);
+        }
+
+        [Fact]
+        public void Entity_FacingStraightDownKeepsAnOrientation()
+        {
+            Entity entity = new Entity();
+            entity.CalculateOrientation = true;
+            entity.Direction = Vector3.Down;
+            entity.Update(1);
+            Assert.Equal(Vector3.Down, entity.Orientation.Forward);
+            Assert.False(float.IsNaN(entity.Orientation.M11));
+        }
+
+        [Fact]
+        public void Executor_SpawnsALevelEntityOnTimeRespawnsItAndWaitsWhilePausedAndATriggeredOneWaitsForItsEvent()
         {
             using (GameSession s = new GameSession())
             {
@@ -113,8 +213,17 @@ namespace BRARATIA.Tests
                 car.Name = "car";
                 car.SpawnTime = 10;
                 car.Frequency = 20;
+                car.OnSpawn = "carArrived";
                 Root.Instance.Executor.AddLevelEntity(car);
+                // the grass comes half a second after each car, and only then
+                LevelEntity grass = new LevelEntity();
+                grass.Name = "grass";
+                grass.SpawnTime = 5;
+                grass.Frequency = 10;
+                grass.Trigger = "carArrived";
+                Root.Instance.Executor.AddLevelEntity(grass);
                 Func<int> cars = () => Root.Instance.EntityManager.Entities.Concat(Root.Instance.EntityManager.NewEntities).Count(e => e is TrafficVehicle);
+                Func<int> floors = () => Root.Instance.EntityManager.Entities.Concat(Root.Instance.EntityManager.NewEntities).Count(e => e is LevelFloor);
 
                 s.Seconds(0.9f);
                 Assert.Equal(0, cars());
@@ -122,10 +231,66 @@ namespace BRARATIA.Tests
                 Assert.Equal(1, cars());
                 Root.Instance.Executor.Paused = true;
                 s.Seconds(3);
-                Assert.Equal(1, cars());
+                Assert.Equal(new[] { 1, 0 }, new[] { cars(), floors() });
                 Root.Instance.Executor.Paused = false;
                 s.Seconds(2);
-                Assert.Equal(2, cars());
+                Assert.Equal(new[] { 2, 1 }, new[] { cars(), floors() });
+            }
+        }
+
+        private class Relay : Entity
+        {
+            public DispatchManager Dispatch;
+            public int Received;
+
+            public override void OnMessage(Message message)
+            {
+                if (++Received == 1)
+                {
+                    Dispatch.DispatchMessage(ID, ID, message.MessageID, 1, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void DispatchManager_AHandlerMayDispatchADelayedMessageWhileTheDueOnesAreDelivered()
+        {
+            using (GameSession s = new GameSession())
+            {
+                s.Step(1);
+                Relay relay = new Relay();
+                relay.Dispatch = new DispatchManager();
+                Root.Instance.EntityManager.Entities.Add(relay);
+                relay.Dispatch.DispatchMessage(relay.ID, relay.ID, Handle.GetHandle("ping"), 1, null);
+                System.Threading.Thread.Sleep(1);
+                relay.Dispatch.Update();
+                System.Threading.Thread.Sleep(1);
+                relay.Dispatch.Update();
+                Assert.Equal(2, relay.Received);
+            }
+        }
+
+        [Fact]
+        public void RenderableEntity_ACompoundEntityIsBoundedByAllItsModels()
+        {
+            using (GameSession s = new GameSession())
+            {
+                s.Step(1);
+                Model car = Root.Instance.ResourceManager.GetModel("Models/car");
+                Model cow = Root.Instance.ResourceManager.GetModel("Models/cow");
+                RenderableEntity carOnly = new RenderableEntity(new[] { car }, new Texture[1], new[] { "Toon" });
+                RenderableEntity cowOnly = new RenderableEntity(new[] { cow }, new Texture[1], new[] { "Toon" });
+                RenderableEntity both = new RenderableEntity(new[] { car, cow }, new Texture[2], new[] { "Toon", "Toon" });
+
+                Common.BoundingBox union = new Common.BoundingBox();
+                union.Set(carOnly.BoundingBox.Min, carOnly.BoundingBox.Max, cowOnly.BoundingBox.Min, cowOnly.BoundingBox.Max);
+                Assert.Equal(union.Min, both.BoundingBox.Min);
+                Assert.Equal(union.Max, both.BoundingBox.Max);
+                foreach (RenderableEntity part in new[] { carOnly, cowOnly })
+                {
+                    float reach = Vector3.Distance(both.BoundingSphere.Center, part.BoundingSphere.Center) + part.BoundingSphere.Radius;
+                    Assert.True(reach <= both.BoundingSphere.Radius + 0.001f);
+                }
             }
         }
     }

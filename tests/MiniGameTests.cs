@@ -83,12 +83,13 @@ namespace BRARATIA.Tests
                     game.SpawnRandomTarget();
                     cow = game.Targets.OfType<BeamCow>().FirstOrDefault();
                 }
-                // the AI seeks the cow; each point a saucer gets is what it beamed up: a human 1, a cow 3
+                // the AI seeks the cow, then humans; each point a saucer gets is what it beamed up: a human 1, a cow 3
                 int[] scores = { player.Score, ai.Score };
                 BeamTarget[] beamed = { player.Target, ai.Target };
-                bool cowScored = false, humanScored = false;
+                bool cowScored = false, humanScored = false, beamShown = false;
                 Assert.True(s.Until(() =>
                 {
+                    beamShown |= Root.Instance.EntityManager.Entities.OfType<Beam>().Any(b => b.Alien.Target != null && b.BeamSprite.Visible);
                     for (int i = 0; i < 2; ++i)
                     {
                         BeamAlien alien = (BeamAlien)game.Aliens[i];
@@ -101,13 +102,15 @@ namespace BRARATIA.Tests
                         }
                         beamed[i] = alien.Target ?? beamed[i];
                     }
-                    ai.AISeekTarget = cow.Active ? cow : ai.AISeekTarget;
+                    ai.AISeekTarget = cow.Active ? cow : game.Targets.OfType<BeamHuman>().FirstOrDefault(h => h.Active && h.Beamable) ?? ai.AISeekTarget;
                     return cowScored && humanScored;
                 }, 60));
                 Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
+                Assert.True(beamShown);
 
-                Assert.Equal(1, PlayToResults(s, 300));
-                Assert.True(ai.Score >= 10);
+                // the still human saucer beams up what walks under it, and may get to 10 first
+                int winner = PlayToResults(s, 300);
+                Assert.True(game.Aliens[winner].Score >= BeamMiniGame.MAX_SCORE);
             }
         }
 
@@ -118,6 +121,7 @@ namespace BRARATIA.Tests
             {
                 TrafficMiniGame game = (TrafficMiniGame)Start(s, s.MainScreen.TrafficGameHandle);
                 TrafficAlien player = (TrafficAlien)game.Aliens[0];
+                Assert.Equal(TrafficMiniGame.INIT_TARGETS, game.Vehicles.Count);
                 s.Step(1);
                 Assert.True(player.Clockwise);
                 Keyboard.Type(Keys.Space);
@@ -131,8 +135,9 @@ namespace BRARATIA.Tests
                 Assert.Contains(game.Vehicles, v => !v.EnableCollision);
                 Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
 
-                Assert.Equal(1, PlayToResults(s, 300));
-                Assert.True(ai.Score >= 10);
+                // the human runs into cars too, and may get to 10 first
+                int winner = PlayToResults(s, 300);
+                Assert.True(game.Aliens[winner].Score >= TrafficMiniGame.MAX_SCORE);
             }
         }
     }

@@ -254,9 +254,10 @@ namespace GarroZa
                 throw new ArgumentException("Defaults file does not exist.");
             }
             XmlSerializer serializer = new XmlSerializer(typeof(Defaults));
-            TextReader reader = new StreamReader(DEFAULTS_FILE);
-            m_instance = (Defaults)serializer.Deserialize(reader);
-            reader.Close();
+            using (TextReader reader = new StreamReader(DEFAULTS_FILE))
+            {
+                m_instance = (Defaults)serializer.Deserialize(reader);
+            }
         }
     }
 }

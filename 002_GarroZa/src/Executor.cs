@@ -101,7 +101,7 @@ namespace GarroZa
                     {
                         Spawn(entry.Desc);
 
-                        if (entry.Desc.Frequency > 0 && Handle.GetHandle(entry.Desc.OnSpawn) == null)
+                        if (entry.Desc.Frequency > 0 && Handle.GetHandle(entry.Desc.Trigger) == null)
                         {
                             // Respawn every Frequency
                             entry.TimeLeft += entry.Desc.Frequency;

@@ -207,6 +207,7 @@ namespace GarroZa
         protected VertexBuffer m_quadVB;
         protected VertexBuffer m_fullscreenQuadVB;
         protected VertexDeclaration m_quadVertDecl;
+        protected VertexDeclaration m_levelVertDecl;
         protected VertexPosTex[] m_quadVerts = new VertexPosTex[4];
 
         public RendererOptions Options;
@@ -483,6 +484,7 @@ namespace GarroZa
             m_quadVB = new VertexBuffer(m_deviceManager.GraphicsDevice, VertexPosTex.SizeInBytes * 4, BufferUsage.WriteOnly);
             m_fullscreenQuadVB = new VertexBuffer(m_deviceManager.GraphicsDevice, VertexPosTex.SizeInBytes * 4, BufferUsage.WriteOnly);
             m_quadVertDecl = new VertexDeclaration(m_deviceManager.GraphicsDevice, VertexPosTex.VertexElements);
+            m_levelVertDecl = new VertexDeclaration(m_deviceManager.GraphicsDevice, Vertex.VertexElements);
 
             // Initialize fullscreen quad
             Vector2 halfPixel = new Vector2(0.5f / (m_BackBufferWidth / DOWNSAMPLE_FACTOR), 0.5f / (m_BackBufferHeight / DOWNSAMPLE_FACTOR));
@@ -585,7 +587,7 @@ namespace GarroZa
                 msQuality = 0;
             }
 
-            renderTarget = new RenderTarget2D(m_deviceManager.GraphicsDevice, width, height, 1, SurfaceFormat.Color, msType, msQuality, RenderTargetUsage.DiscardContents);
+            renderTarget = new RenderTarget2D(m_deviceManager.GraphicsDevice, width, height, 1, format, msType, msQuality, RenderTargetUsage.DiscardContents);
 
             return renderTarget;
         }
@@ -873,10 +875,8 @@ namespace GarroZa
             // Setup the light's view and projection matrices
             BoundingBox lightBoundBox = new BoundingBox();
             lightBoundBox.Set(totalPoints.ToArray());
-            if (Options.ShadowDetail == DetailLevel.Medium)
+            if (Options.ShadowDetail != DetailLevel.Low)
             {
-                m_shadowEffect.CurrentTechnique = m_createShadowMapTech;
-
                 // View matrix
                 Vector3 lightDirection = new Vector3(m_directionalLights[0].LightDirection.X, m_directionalLights[0].LightDirection.Y, m_directionalLights[0].LightDirection.Z);
                 lightView = Matrix.CreateLookAt(Vector3.Zero, -lightDirection, Vector3.Up);
@@ -930,6 +930,8 @@ namespace GarroZa
 
             for (int i = 0; i < numShadowIterations; i++)
             {
+                m_shadowEffect.CurrentTechnique = m_createShadowMapTech;
+
                 // Render non-skinned shadow casting objects
                 foreach (RenderEntry entry in shadowCasters)
                 {
@@ -1293,7 +1295,7 @@ namespace GarroZa
                 int numTriangles = 2 * (m_level.Terrain.Width - 1) * (m_level.Terrain.Height - 1);
 
                 m_deviceManager.GraphicsDevice.Vertices[0].SetSource(m_level.Terrain.VertexBuffer, 0, 24);
-                m_deviceManager.GraphicsDevice.VertexDeclaration = new VertexDeclaration(m_deviceManager.GraphicsDevice, Vertex.VertexElements);
+                m_deviceManager.GraphicsDevice.VertexDeclaration = m_levelVertDecl;
                 m_deviceManager.GraphicsDevice.Indices = m_level.Terrain.IndexBuffer;
                 m_deviceManager.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, numTriangles * 3, 0, numTriangles);
 
@@ -1451,6 +1453,9 @@ namespace GarroZa
             m_lineEffect.Begin();
             m_lineTech.Passes[0].Begin();
 
+            // The lines go through the quad's buffer: keep the quad to put it back
+            VertexPosTex[] quadVerts = (VertexPosTex[])m_quadVerts.Clone();
+
             foreach (RenderEntry entry in lineEntities)
             {
                 m_quadVerts[0].Position = entry.LineStart;
@@ -1471,6 +1476,9 @@ namespace GarroZa
 
             m_lineTech.Passes[0].End();
             m_lineEffect.End();
+
+            m_quadVerts = quadVerts;
+            m_quadVB.SetData(m_quadVerts);
         }
 
         /// <summary>
@@ -1522,7 +1530,7 @@ namespace GarroZa
                 Texture lastTexture = null;
 
                 m_particleEffect.Begin();
-                m_particleTech.Passes[0].Begin();
+                m_particleEffect.CurrentTechnique.Passes[0].Begin();
 
                 foreach (RenderEntry entry in particleSortedList)
                 {
@@ -1555,7 +1563,7 @@ namespace GarroZa
                     m_deviceManager.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                 }
 
-                m_particleTech.Passes[0].End();
+                m_particleEffect.CurrentTechnique.Passes[0].End();
                 m_particleEffect.End();
 
                 m_deviceManager.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
@@ -1720,6 +1728,8 @@ namespace GarroZa
 
             m_spriteTech.Passes[0].End();
             m_spriteEffect.End();
+
+            m_deviceManager.GraphicsDevice.RenderState.DepthBufferEnable = true;
         }
 
         /// <summary>

@@ -45,8 +45,8 @@ namespace Microsoft.Xna.Framework
         public static Vector3 Zero { get { return new Vector3(0f); } }
         public static Vector3 One { get { return new Vector3(1f); } }
         public static Vector3 UnitY { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 UnitZ { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 Up { get { return new Vector3(0f, 1f, 0f); } }
+        public static Vector3 Down { get { return new Vector3(0f, -1f, 0f); } }
         public static Vector3 Right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 Forward { get { return new Vector3(0f, 0f, -1f); } }
         public static Vector3 Backward { get { return new Vector3(0f, 0f, 1f); } }

@@ -77,6 +77,7 @@ namespace GarroZa
         public void RemoveEntity(Entity entity)
         {
             m_entities.Remove(entity);
+            m_newEntities.Remove(entity);
         }
         public void ClearAll()
         {
@@ -125,7 +126,7 @@ namespace GarroZa
             Vector3 f0 = v1 - v0;
 
             float p0 = v0.Z * v1.Y - v0.Y * v1.Z;
-            float p2 = v2.Z * (v1.Y - v0.Y) - v2.Z * (v1.Z - v0.Z);
+            float p2 = v2.Z * (v1.Y - v0.Y) - v2.Y * (v1.Z - v0.Z);
 
             float r = ex * Math.Abs(f0.Z) + ey * Math.Abs(f0.Y);
 
@@ -165,9 +166,9 @@ namespace GarroZa
 
             float speed = Vector3.Dot(testPlane.Normal, velocity);
 
-            if (speed >= 0)
+            if (speed > 0 || (speed == 0 && Math.Abs(sepDist) > sphere.Radius))
             {
-                //velocity doesn't point towards the plane
+                //velocity doesn't point towards the plane, and a still sphere doesn't touch it
                 return result;
             }
 
@@ -206,8 +207,8 @@ namespace GarroZa
             //get sphere point in the direction of the triangle
             spherePoint = sphere.Center - sphere.Radius * tri.FaceNormal;
 
-            //check intersection with plane
-            CollisionResult planeResult = IntersectRayPlane(new Ray(spherePoint, velocity), tri.Plane);
+            //check intersection with plane (a still sphere looks back out along the normal)
+            CollisionResult planeResult = IntersectRayPlane(new Ray(spherePoint, velocity == Vector3.Zero ? tri.FaceNormal : velocity), tri.Plane);
 
             //no? say no -_-
             if (planeResult.Time < 0.0f)
@@ -248,17 +249,19 @@ namespace GarroZa
                 }
             }
             //make sphere move to the closest point to get accurate collision point
-            CollisionResult resultBackwards = IntersectSphereRay(sphere, new Ray(triPoint, -velocity));
+            //(the ray takes a unit direction, so its time is a distance)
+            float speed = velocity.Length();
+            CollisionResult resultBackwards = IntersectSphereRay(sphere, new Ray(triPoint, speed > 0 ? -velocity / speed : velocity));
 
             //no? say no   :(
-            if (resultBackwards.Time < 0 || resultBackwards.Time > 1)
+            if (resultBackwards.Time < 0 || resultBackwards.Time > speed)
             {
                 return result;
             }
 
             spherePoint = resultBackwards.Position;
 
-            result.Time = resultBackwards.Time;
+            result.Time = speed > 0 ? resultBackwards.Time / speed : 0;
             result.Position = sphere.Center + result.Time * velocity;
             result.ContactPosition = spherePoint;
 
@@ -382,7 +385,7 @@ namespace GarroZa
 
                             if (aabb0Maxs[i] > aabb1Mins[i])
                             {
-                                tFar = Math.Min((aabb1Maxs[i] - aabb0Mins[i]) / velocities[i], tFar);
+                                tFar = Math.Min((aabb0Maxs[i] - aabb1Mins[i]) / velocities[i], tFar);
                             }
                         }
 
@@ -464,7 +467,7 @@ namespace GarroZa
             results[1].Time = -1;
             results[1].Embedded = false;
 
-            if (velocity0 != Vector3.Zero && velocity1 != Vector3.Zero)
+            if (velocity0 != velocity1)
             {
                 //move center of sphere0 to origin and find velocity relative to sphere1
                 Vector3 rVelocity = velocity0 - velocity1;
@@ -479,9 +482,9 @@ namespace GarroZa
                 if (result.Time >= 0 && result.Time < vLength)
                 {
 
-                    results[0].Time = results[1].Time = result.Time;
-                    results[0].Position = sphere0.Center + result.Time * velocity0;
-                    results[1].Position = sphere1.Center + result.Time * velocity1;
+                    results[0].Time = results[1].Time = result.Time / vLength;
+                    results[0].Position = sphere0.Center + results[0].Time * velocity0;
+                    results[1].Position = sphere1.Center + results[1].Time * velocity1;
                 }
             }
             else if (Vector3.DistanceSquared(sphere0.Center, sphere1.Center) <= ((sphere0.Radius + sphere1.Radius) * (sphere0.Radius + sphere1.Radius)))

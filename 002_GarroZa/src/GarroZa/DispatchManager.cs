@@ -63,7 +63,7 @@ namespace GarroZa
             m_SentMessages.Clear();
 
             long tickDur = DateTime.Now.Ticks;
-            foreach (Message message in m_Messages)
+            foreach (Message message in m_Messages.ToArray())
             {
                 if (message.Delay < tickDur)
                 {

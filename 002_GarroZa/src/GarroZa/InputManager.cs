@@ -414,6 +414,7 @@ namespace GarroZa
 			for (int i = 0; i < 4; ++i)
 				m_actionGamePadMap[i].Remove(action);
 			m_boundActions.Remove(action);
+			m_actionStates.Remove(action);
 		}
 		/// <summary>
 		/// Gets the binded/bound action state.
@@ -458,7 +459,6 @@ namespace GarroZa
 				pointerPos.Y -= gamePad[(int)PlayerIndex.One].ThumbSticks.Right.Y * 20f * elapsedTime;
 				// update pointer's delta from right gamepad's right stick
 				pointerDelta = (gamePad[(int)PlayerIndex.One].ThumbSticks.Right * Sensitivity);
-				pointerDelta.X *= -1f;
 			}
 			// otherwise, use the mouse
 			else
@@ -598,10 +598,10 @@ namespace GarroZa
 					state = mouse.XButton2;
 					break;
 				case MouseButton.MouseUp:
-					state = (pointerDelta.Y < 0f) ? ButtonState.Pressed : ButtonState.Released;
+					state = (pointerDelta.Y > 0f) ? ButtonState.Pressed : ButtonState.Released;
 					break;
 				case MouseButton.MouseDown:
-					state = (pointerDelta.Y > 0f) ? ButtonState.Pressed : ButtonState.Released;
+					state = (pointerDelta.Y < 0f) ? ButtonState.Pressed : ButtonState.Released;
 					break;
 				case MouseButton.MouseLeft:
 					state = (pointerDelta.X < 0f) ? ButtonState.Pressed : ButtonState.Released;

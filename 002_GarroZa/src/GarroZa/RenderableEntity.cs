@@ -104,7 +104,20 @@ namespace GarroZa
                         // Get bounding sphere
                         Vector4 boundingSphere = Markers[Handle.GetHandle(markerBoundingSphere)];
                         CollisionSphere sphere = new CollisionSphere(new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z), boundingSphere.W);
-                        m_boundingSphere = new CollisionSphere(sphere);
+                        if (count > 0)
+                        {
+                            // A compound entity's sphere holds the spheres of all its models:
+                            // it spans both spheres along the line through their centers
+                            float distance = Vector3.Distance(m_boundingSphere.Center, sphere.Center);
+                            float low = Math.Min(-m_boundingSphere.Radius, distance - sphere.Radius);
+                            float high = Math.Max(m_boundingSphere.Radius, distance + sphere.Radius);
+                            Vector3 toSphere = distance > 0 ? (sphere.Center - m_boundingSphere.Center) / distance : Vector3.Zero;
+                            m_boundingSphere = new CollisionSphere(m_boundingSphere.Center + toSphere * ((low + high) * 0.5f), (high - low) * 0.5f);
+                        }
+                        else
+                        {
+                            m_boundingSphere = new CollisionSphere(sphere);
+                        }
 
                         average += sphere.Center;
                         ++count;
@@ -139,6 +152,11 @@ namespace GarroZa
                         min = new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z);
                         boundingSphere = Markers[Handle.GetHandle(markerBoundingMax)];
                         max = new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z);
+
+                        // A compound entity's box holds the boxes of all its models
+                        m_boundBox.Set(count > 1 ? new Vector3[] { min, max, m_boundBox.Min, m_boundBox.Max } : new Vector3[] { min, max });
+                        min = m_boundBox.Min;
+                        max = m_boundBox.Max;
                     }
                 }
             }

@@ -110,9 +110,11 @@ namespace GarroZa
             TextReader reader;
 
             serializer = new XmlSerializer(typeof(SpriteSheet));
-            reader = new StreamReader(file);
-            SpriteSheet result = (SpriteSheet)serializer.Deserialize(reader);
-            reader.Close();
+            SpriteSheet result;
+            using (reader = new StreamReader(file))
+            {
+                result = (SpriteSheet)serializer.Deserialize(reader);
+            }
 
             return result;
         }

@@ -36,6 +36,10 @@ namespace GarroZa
             }
             set
             {
+                if (m_nextBtn != null)
+                {
+                    m_nextBtn.Click -= NextButtonClicked;
+                }
                 m_nextBtn = value;
                 if (m_nextBtn != null)
                 {
@@ -52,6 +56,10 @@ namespace GarroZa
             }
             set
             {
+                if (m_prevBtn != null)
+                {
+                    m_prevBtn.Click -= PrevButtonClicked;
+                }
                 m_prevBtn = value;
                 if (m_prevBtn != null)
                 {

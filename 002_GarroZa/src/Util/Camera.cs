@@ -124,7 +124,7 @@ namespace GarroZa
 
             for (uint i = 0; i < numberOfFrustums; ++i)
             {
-                float if_ = (float)i / numberOfFrustums;
+                float if_ = (float)(i + 1) / numberOfFrustums;
                 float log = near * (float)Math.Pow(far / near, if_);
                 float uniform = near + (far - near) * if_;
                 if (i < numberOfFrustums - 1)
@@ -226,8 +226,8 @@ namespace GarroZa
         /// </summary>
         protected void RecalcUpRightVecs()
         {
-            m_vRight = Vector3.Cross(m_vDirection, m_Basis.Up);
-            m_vUp = Vector3.Cross(m_vRight, m_vDirection);
+            m_vRight = Vector3.Normalize(Vector3.Cross(m_vDirection, m_Basis.Up));
+            m_vUp = Vector3.Normalize(Vector3.Cross(m_vRight, m_vDirection));
         }
 
         /// <summary>

@@ -65,6 +65,11 @@ namespace GarroZa
 				    m_elapsedTime = 0;
 			    }
 		    }
+		    else if (Repeating)
+		    {
+			    // A paused repeating timer doesn't wrap
+			    m_timerElapsed = false;
+		    }
 		    return m_timerElapsed;
 	    }
     	#endregion

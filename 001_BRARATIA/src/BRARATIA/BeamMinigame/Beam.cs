@@ -45,6 +45,7 @@ namespace BRARATIA
                     if (Alien.Target != null)
                     {
                         BeamSprite.Position = Alien.Position + new Vector3(0, -1, 0);
+                        BeamSprite.Visible = true;
                     }
                     else
                     {

@@ -99,9 +99,9 @@ namespace BRARATIA
             m_Aliens.Add(alien);
         }
 
-        public void SpawnRandomTarget()
+        public void SpawnRandomTarget(bool ignoreTimer)
         {
-            if (m_spawnTimer.TimerElapsed)
+            if (ignoreTimer || m_spawnTimer.TimerElapsed)
             {
                 string[] types =
                 {
@@ -252,7 +252,7 @@ namespace BRARATIA
 
             for (int i = 0; i < TrafficMiniGame.INIT_TARGETS; i++)
             {
-                (owner as TrafficMiniGame).SpawnRandomTarget();
+                (owner as TrafficMiniGame).SpawnRandomTarget(true);
             }
 
             owner.StartMusic();
@@ -307,7 +307,7 @@ namespace BRARATIA
             int spawns = TrafficMiniGame.MIN_TARGETS - trafficMiniGame.Vehicles.Count;
             for (int i = 0; i < spawns; i++)
             {
-                trafficMiniGame.SpawnRandomTarget();
+                trafficMiniGame.SpawnRandomTarget(false);
             }
         }
     }

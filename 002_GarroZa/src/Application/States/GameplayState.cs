@@ -5,8 +5,17 @@ namespace GarroZa
     /// </summary>
     public class GameplayState : State<Application>
     {
+        protected bool m_bInitialized = false;
+
         public override void Enter(Application owner)
         {
+            // Coming back from the paused state resumes the level as it was
+            if (m_bInitialized)
+            {
+                return;
+            }
+            m_bInitialized = true;
+
             owner.ResetSubsystems();
             owner.LoadLevelAssets("Content/Levels/level_test.xml");
         }

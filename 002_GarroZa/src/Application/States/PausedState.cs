@@ -10,7 +10,7 @@ namespace GarroZa
                 Root.Instance.Executor.Paused = false;
 
                 // Do this last
-                owner.FSM.ChangeState(owner.GetGameplayState());
+                owner.FSM.RevertToPreviousState();
             }
         }
     }

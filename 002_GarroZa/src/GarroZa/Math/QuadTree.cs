@@ -73,11 +73,13 @@ namespace GarroZa
 				 float[] spherePosition = {boundSphere.Center.X, boundSphere.Center.Y};
 				float[] treePosition = {Position.X, Position.Y};
 				float dif;
+				bool straddle = false;
 				for(int i=0; i< 2; i++)
 				{
 					dif = spherePosition[i] - treePosition[i];
-					if(Math.Abs(dif) < HalfWidth + boundSphere.Radius)
+					if(Math.Abs(dif) < boundSphere.Radius)
 					{
+						straddle = true;
 						break;
 					}
 				}
@@ -93,8 +95,8 @@ namespace GarroZa
 					index += 2;
 				}
 				
-				//if the appropriate child quadrant is not null, we send the triangle to it
-				if(ChildTree[index] != null)
+				//if it lies in one child quadrant and that one is not null, we send the triangle to it
+				if(!straddle && ChildTree[index] != null)
 				{
 					ChildTree[index].InsertTriangle(tri, boundSphere);
 				}
@@ -116,13 +118,11 @@ namespace GarroZa
 				 float[] spherePosition = {boundSphere.Center.X, boundSphere.Center.Y};
 				float[] treePosition = {Position.X, Position.Y};
 				float dif;
+				bool[] straddle = new bool[2];
 				for(int i=0; i< 2; i++)
 				{
 					dif = spherePosition[i] - treePosition[i];
-					if(Math.Abs(dif) < HalfWidth + boundSphere.Radius)
-					{
-						break;
-					}
+					straddle[i] = Math.Abs(dif) < boundSphere.Radius;
 				}
 				int index = 0;
 				if(boundSphere.Center.X > Position.X)
@@ -135,9 +135,13 @@ namespace GarroZa
 					index += 2;
 				}
 				
-				if(ChildTree[index] != null)
+				//search each child quadrant the sphere reaches into
+				for(int i=0; i<4; i++)
 				{
-					ChildTree[index].GetTriangles(boundSphere, ref collisionTris);
+					if(ChildTree[i] != null && (straddle[0] || (i & 1) == (index & 1)) && (straddle[1] || (i & 2) == (index & 2)))
+					{
+						ChildTree[i].GetTriangles(boundSphere, ref collisionTris);
+					}
 				}
 			}
 		}

@@ -81,7 +81,8 @@ namespace GarroZa
             // create a new particle:
             Particle result = new Particle(SpriteSheet, m_renderEntry.Effects);
             result.Position = Position;
-            result.Velocity = Vector3.Normalize(new Vector3(m_rand.Next(-10, 10), m_rand.Next(-10, 10), m_rand.Next(-10, 10))) / (m_rand.Next(1, 5) * 8);
+            Vector3 direction = new Vector3(m_rand.Next(-10, 10), m_rand.Next(-10, 10), m_rand.Next(-10, 10));
+            result.Velocity = (direction == Vector3.Zero ? direction : Vector3.Normalize(direction)) / (m_rand.Next(1, 5) * 8);
             Root.Instance.Renderer.AddRenderable(result);
 
             // tell entity manager to add the particle next frame:

@@ -265,9 +265,10 @@ namespace GarroZa
             catch (System.Collections.Generic.KeyNotFoundException e)
             {
                 XmlSerializer input = new XmlSerializer(typeof(UICollection));
-                TextReader output = new StreamReader(handle.Name);
-                result = (UICollection)input.Deserialize(output);
-                output.Close();
+                using (TextReader output = new StreamReader(handle.Name))
+                {
+                    result = (UICollection)input.Deserialize(output);
+                }
 
                 LoadUICollection(result);
 
@@ -434,6 +435,7 @@ namespace GarroZa
             m_fonts.Clear();
             m_levels.Clear();
             m_uiCollections.Clear();
+            m_spriteSheets.Clear();
         }
     }
 }

@@ -67,9 +67,10 @@ namespace GarroZa
             XmlSerializer serializer;
             TextReader reader;
             serializer = new XmlSerializer(typeof(EntityCatalog));
-            reader = new StreamReader(ENTITY_CATALOG_FILE);
-            m_instance = (EntityCatalog)serializer.Deserialize(reader);
-            reader.Close();
+            using (reader = new StreamReader(ENTITY_CATALOG_FILE))
+            {
+                m_instance = (EntityCatalog)serializer.Deserialize(reader);
+            }
 
             // Register all entities in the name-entry map
             foreach (EntityCatalogEntry entry in m_instance.EntityList)

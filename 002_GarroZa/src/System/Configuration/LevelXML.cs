@@ -35,7 +35,7 @@ namespace GarroZa
         protected string m_sideWallTexture;
         protected string m_floorTexture;
         protected string m_ceilingTexture;
-		protected List<LevelEntity> m_levelEntities;
+		protected List<LevelEntity> m_levelEntities = new List<LevelEntity>();
 
         [XmlIgnoreAttribute]
         public Terrain Terrain
@@ -220,9 +220,11 @@ namespace GarroZa
 			TextReader reader;
 			
 			serializer = new XmlSerializer(typeof(LevelDesc));
-			reader = new StreamReader(filename);
-			LevelDesc result = (LevelDesc)serializer.Deserialize(reader);
-			reader.Close();
+			LevelDesc result;
+			using (reader = new StreamReader(filename))
+			{
+				result = (LevelDesc)serializer.Deserialize(reader);
+			}
 			
 			return result;
 		}
@@ -685,7 +687,7 @@ namespace GarroZa
                     m_triangles.Add(t2);
 
                     //Create collision triangle if face normal isn't steep
-                    if (Math.Abs(Vector3.Dot(t1.FaceNormal, Vector3.UnitZ)) < 0.7f)
+                    if (Math.Abs(Vector3.Dot(t1.FaceNormal, Vector3.UnitY)) > 0.7f)
                     {
                         m_collisionTris.Add(t1);
                         m_collisionVertices.Add(t1.V0);
@@ -693,7 +695,7 @@ namespace GarroZa
                         m_collisionVertices.Add(t1.V2);
                     }
 
-                    if (Math.Abs(Vector3.Dot(t2.FaceNormal, Vector3.UnitZ)) < 0.7f)
+                    if (Math.Abs(Vector3.Dot(t2.FaceNormal, Vector3.UnitY)) > 0.7f)
                     {
                         m_collisionTris.Add(t2);
                         m_collisionVertices.Add(t2.V0);
