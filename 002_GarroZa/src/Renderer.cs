@@ -1477,8 +1477,11 @@ namespace GarroZa
             m_lineTech.Passes[0].End();
             m_lineEffect.End();
 
-            m_quadVerts = quadVerts;
-            m_quadVB.SetData(m_quadVerts);
+            if (lineEntities.Count > 0)
+            {
+                m_quadVerts = quadVerts;
+                m_quadVB.SetData(m_quadVerts);
+            }
         }
 
         /// <summary>
