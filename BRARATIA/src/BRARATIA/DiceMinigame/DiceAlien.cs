@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 
 using GarroZa;
-using GarroZa.Physics;
 
 namespace BRARATIA 
 {

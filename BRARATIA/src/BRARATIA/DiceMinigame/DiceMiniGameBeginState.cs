@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 
 using GarroZa;
-using GarroZa.Physics;
 
 namespace BRARATIA 
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 using GarroZa;
-using GarroZa.Physics;
 
 namespace BRARATIA 
 {
