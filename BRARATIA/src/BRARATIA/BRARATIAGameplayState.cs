@@ -14,7 +14,7 @@ namespace BRARATIA
         {
             Root.Instance.Collision.Update(elapsedTime);
             ((BRARATIAApplication)owner).MainScreen.Update(elapsedTime);
-            if (Root.Instance.InputManager.GetActionState(m_quitHandle) == InputManager.ActionState.Pressed)
+            if (Root.Instance.InputManager.GetActionState(m_quitHandle) == InputManager.ActionState.Tap)
             {
                 owner.Exit();
             }

@@ -371,10 +371,10 @@ namespace BRARATIA
             if (im != null)
             {
                 bool[] pressedStart = new bool[MainScreen.MAX_PLAYERS];
-                pressedStart[0] = im.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Pressed;
-                pressedStart[1] = im.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Pressed;
-                pressedStart[2] = im.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Pressed;
-                pressedStart[3] = im.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Pressed;
+                pressedStart[0] = im.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Tap;
+                pressedStart[1] = im.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Tap;
+                pressedStart[2] = im.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Tap;
+                pressedStart[3] = im.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Tap;
 
                 if (pressedStart[0] || pressedStart[1] || pressedStart[2] || pressedStart[3])
                 {

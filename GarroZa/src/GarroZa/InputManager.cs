@@ -32,9 +32,7 @@ namespace GarroZa
 			/// <summary>
 			/// The action hasn't been bound or activated this frame.
 			/// </summary>
-			None,
-			// Names the callers use: a one-time press is Tap, a held action is Hold.
-			Pressed = Tap, Released = Tap, Pushed = Hold, DOWN = Hold
+			None
 		}
 		/// <summary>
 		/// Represents a possible mouse button/action

@@ -118,11 +118,11 @@ namespace GarroZa
                     if (pointerPos.X >= position.X && pointerPos.X <= bottomRight.X
                         && pointerPos.Y >= position.Y && pointerPos.Y <= bottomRight.Y)
                     {
-                        if (m_inputManager.GetActionState(m_leftClick) == InputManager.ActionState.Pressed)
+                        if (m_inputManager.GetActionState(m_leftClick) == InputManager.ActionState.Tap)
                         {
                             element.OnClicked(EventArgs.Empty);
                         }
-                        else if (m_inputManager.GetActionState(m_rightClick) == InputManager.ActionState.Pressed)
+                        else if (m_inputManager.GetActionState(m_rightClick) == InputManager.ActionState.Tap)
                         {
                             element.OnRightClicked(EventArgs.Empty);
                         }

@@ -167,11 +167,11 @@ namespace GarroZa
         {
             if (Enabled && Visible)
             {
-                if (input.GetActionState(m_rightHandle) == InputState.Pressed)
+                if (input.GetActionState(m_rightHandle) == InputManager.ActionState.Tap)
                 {
                     NextChoice();
                 }
-                else if (input.GetActionState(m_leftHandle) == InputState.Pressed)
+                else if (input.GetActionState(m_leftHandle) == InputManager.ActionState.Tap)
                 {
                     PreviousChoice();
                 }

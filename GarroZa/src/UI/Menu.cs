@@ -139,15 +139,15 @@ namespace GarroZa
         {
             if (Enabled && Visible)
             {
-                if (input.GetActionState(m_downHandle) == InputState.Pressed)
+                if (input.GetActionState(m_downHandle) == InputManager.ActionState.Tap)
                 {
                     NextItem();
                 }
-                else if (input.GetActionState(m_upHandle) == InputState.Pressed)
+                else if (input.GetActionState(m_upHandle) == InputManager.ActionState.Tap)
                 {
                     PreviousItem();
                 }
-                if (input.GetActionState(m_confirmHandle) == InputState.Pressed)
+                if (input.GetActionState(m_confirmHandle) == InputManager.ActionState.Tap)
                 {
                     Confirm();
                 }

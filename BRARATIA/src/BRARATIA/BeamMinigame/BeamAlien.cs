@@ -140,7 +140,7 @@ namespace BRARATIA
                 InputManager im = Root.Instance.InputManager;
                 if (im != null)
                 {
-                    bMoving = im.GetActionState(ActionHandle) == InputManager.ActionState.Pushed;
+                    bMoving = im.GetActionState(ActionHandle) == InputManager.ActionState.Hold;
                 }
             }
             return bMoving;

@@ -238,7 +238,7 @@ namespace BRARATIA
             {
                 InputManager manager = Root.Instance.InputManager;
 
-                if (manager != null && manager.GetActionState(ActionHandle) == InputManager.ActionState.Pressed &&
+                if (manager != null && manager.GetActionState(ActionHandle) == InputManager.ActionState.Tap &&
                     CanSwing)
 
                 {

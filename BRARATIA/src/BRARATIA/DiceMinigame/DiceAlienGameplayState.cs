@@ -65,7 +65,7 @@ namespace BRARATIA
                     }
                 }
                
-                if (owner.AI || Root.Instance.InputManager.GetActionState(owner.ActionHandle) != InputManager.ActionState.Pressed)
+                if (owner.AI || Root.Instance.InputManager.GetActionState(owner.ActionHandle) != InputManager.ActionState.Tap)
                 {
                     owner.CanSwing = true;
                 }

@@ -26,10 +26,10 @@ namespace BRARATIA
             if (manager != null)
             {
                 bool[] openActions = new bool[4];
-                openActions[0] = manager.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Released;
-                openActions[1] = manager.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Released;
-                openActions[2] = manager.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Released;
-                openActions[3] = manager.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Released;
+                openActions[0] = manager.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Tap;
+                openActions[1] = manager.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Tap;
+                openActions[2] = manager.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Tap;
+                openActions[3] = manager.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Tap;
 
                 bool anyActivated = openActions[0] || openActions[1] || openActions[2] || openActions[3];
 

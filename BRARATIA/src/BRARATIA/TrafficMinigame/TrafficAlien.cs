@@ -187,7 +187,7 @@ namespace BRARATIA
             else
             {
                 InputManager input = GarroZa.Root.Instance.InputManager;
-                if (input != null && input.GetActionState(ActionHandle) == InputManager.ActionState.DOWN)
+                if (input != null && input.GetActionState(ActionHandle) == InputManager.ActionState.Hold)
                 {
                     ret = true;
                 }

@@ -23,7 +23,7 @@ namespace GarroZa
         public override void Update(Application owner, float elapsedTime)
         {
             // Handle key events.
-            if (Root.Instance.InputManager.GetActionState(owner.PauseHandle) == InputState.Down)
+            if (Root.Instance.InputManager.GetActionState(owner.PauseHandle) == InputManager.ActionState.Tap)
             {
                 // Pause & change state to paused
                 Root.Instance.Executor.Paused = true;

@@ -4,7 +4,7 @@ namespace GarroZa
     {
         public override void Update(Application owner, float elapsedTime)
         {
-            if (Root.Instance.InputManager.GetActionState(owner.PauseHandle) == InputState.Down)
+            if (Root.Instance.InputManager.GetActionState(owner.PauseHandle) == InputManager.ActionState.Tap)
             {
                 // Unpause & pop back to gameplay
                 Root.Instance.Executor.Paused = false;
