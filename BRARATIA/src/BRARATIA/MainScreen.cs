@@ -190,7 +190,7 @@ namespace BRARATIA
             // Set up player join handles
             int offset = 0;
             Handle[] playerHandles = { m_P1JoinUIHandle, m_P2JoinUIHandle, m_P3JoinUIHandle, m_P4JoinUIHandle };
-            float totalOffset = (Aliens.Length - 1) * 1.5f / 2f;
+            float totalOffset = (Aliens.Length - 1) * DiceMiniGame.PLAYER_SPACING / 2f;
             // Set up player UI
             for (int i = 0; i < MAX_PLAYERS; ++i)
             {
@@ -201,14 +201,14 @@ namespace BRARATIA
                 if (da != null)
                 {
                     // Place alien on main screen.
-                    da.Position = new Vector3(offset * 1.5f - totalOffset, 0f, 6f);
+                    da.Position = new Vector3(offset * DiceMiniGame.PLAYER_SPACING - totalOffset, 0f, DiceMiniGame.PLAYER_DEPTH);
                     da.Direction = Vector3.Backward;
 
                     // Initialize alien.
                     da.PlayerNumber = i;
                     if (da.Human != null)
                     {
-                        da.Human.Position = da.Position + new Vector3(0.5f, -1.1f, 0.7f);
+                        da.Human.Position = da.Position + new Vector3(0.5f, -1.1f, DiceMiniGame.HUMAN_OFFSET);
                         da.Human.Direction = Vector3.Right;
                     }
                     da.FSM.ChangeState(new DiceAlienIdleState());

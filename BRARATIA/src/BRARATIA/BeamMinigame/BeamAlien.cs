@@ -240,7 +240,7 @@ namespace BRARATIA
             {
                 if (owner.CanFire)
                 {
-                    if (owner.Target.Position.Y >= 4.0f)
+                    if (owner.Target.Position.Y >= BeamMiniGame.BEAMED_UP_HEIGHT)
                     {
                         owner.Score += owner.Target.Points;
                         owner.Target.FSM.RevertToPreviousState();

@@ -128,11 +128,11 @@ namespace BRARATIA
         public void SpawnRandomTarget()
         {
             //Create Cow or Human
-            bool isCow = m_rand.Next(1, MAX_SCORE) <= CHANCE_OF_COW;
+            bool isCow = m_rand.Next(1, 10) <= CHANCE_OF_COW;
             BeamTarget target = (BeamTarget)GarroZa.Root.Instance.EntityManager.CreateEntity(isCow ? "beamcow" : "beamhuman");
 
             //Assign it a position in the level
-            int xPos = m_rand.Next(0, 19) - MAX_SCORE;
+            int xPos = m_rand.Next(0, 19) - 10;
             int zPos = m_rand.Next(0, 14) - 7;
             target.Position = new Vector3(xPos, TARGET_HEIGHT, zPos);
             Targets.Add(target);

@@ -30,10 +30,10 @@ namespace BRARATIA
                 float zDist = 3.75f;
                 Vector3[] spawns = 
                 {
-                    new Vector3(-xDist, 7.0f, -zDist),
-                    new Vector3(xDist, 7.0f, -zDist),
-                    new Vector3(-xDist, 7.0f, zDist),
-                    new Vector3(xDist, 7.0f, zDist),
+                    new Vector3(-xDist, BeamMiniGame.ALIEN_HEIGHT, -zDist),
+                    new Vector3(xDist, BeamMiniGame.ALIEN_HEIGHT, -zDist),
+                    new Vector3(-xDist, BeamMiniGame.ALIEN_HEIGHT, zDist),
+                    new Vector3(xDist, BeamMiniGame.ALIEN_HEIGHT, zDist),
                 };
 
                 int i = 0;
@@ -91,7 +91,7 @@ namespace BRARATIA
                 }
             }
 
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < BeamMiniGame.INIT_TARGETS; i++)
             {
                 (owner as BeamMiniGame).SpawnRandomTarget();
             }
@@ -102,7 +102,7 @@ namespace BRARATIA
         {
             BeamMiniGame beamMiniGame = owner as BeamMiniGame;
 
-            UISet[] P = 
+            UISet[] playerScores = 
             {
                 beamMiniGame.P1ScoreUI,
                 beamMiniGame.P2ScoreUI,
@@ -113,15 +113,15 @@ namespace BRARATIA
             bool bEnd = false;
             foreach (Alien alien in owner.Aliens)
             {
-                if (alien.Score >= 10)
+                if (alien.Score >= BeamMiniGame.MAX_SCORE)
                 {
                     owner.Winner = alien.PlayerNumber;
                     bEnd = true;
                 }
 
-                int score = Math.Max(10 - alien.Score, 0);
-                P[alien.PlayerNumber].Visible = true;
-                P[alien.PlayerNumber].UIElements[0].Caption = "" + score;
+                int score = Math.Max(BeamMiniGame.MAX_SCORE - alien.Score, 0);
+                playerScores[alien.PlayerNumber].Visible = true;
+                playerScores[alien.PlayerNumber].UIElements[0].Caption = "" + score;
             }
 
             if (bEnd)
@@ -144,7 +144,7 @@ namespace BRARATIA
                 beamMiniGame.Targets.Remove(target);
             }
 
-            int spawns = (3 - beamMiniGame.Targets.Count);
+            int spawns = (BeamMiniGame.MIN_TARGETS - beamMiniGame.Targets.Count);
             for (int i = 0; i < spawns; i++)
             {
                 beamMiniGame.SpawnRandomTarget();

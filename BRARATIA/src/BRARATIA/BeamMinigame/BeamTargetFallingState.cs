@@ -15,9 +15,9 @@ namespace BRARATIA
 
         public override void Update(BeamTarget owner, float elapsedTime)
         {
-            if (owner.Position.Y <= -0.8f)
+            if (owner.Position.Y <= BeamMiniGame.TARGET_HEIGHT)
             {
-                owner.Position = new Vector3(owner.Position.X, -0.8f, owner.Position.Z);
+                owner.Position = new Vector3(owner.Position.X, BeamMiniGame.TARGET_HEIGHT, owner.Position.Z);
                 owner.Velocity = Vector3.Zero;
                 owner.Acceleration = Vector3.Zero;
                 owner.FSM.ChangeState(new BeamTargetWanderState());

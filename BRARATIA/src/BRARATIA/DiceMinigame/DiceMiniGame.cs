@@ -100,7 +100,7 @@ namespace BRARATIA
 
         public override void AddPlayer(int playerNumber, Handle actionHandle, bool AI)
         {
-            if (m_Aliens.Count == 4 || playerNumber >= 4)
+            if (m_Aliens.Count == MAX_ALIENS || playerNumber >= MAX_ALIENS)
             {
                 throw new InvalidOperationException("Max players allowed is 4"); 
             }

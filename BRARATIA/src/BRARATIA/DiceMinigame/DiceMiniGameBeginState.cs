@@ -26,7 +26,7 @@ namespace BRARATIA
                 miniGame.CountdownUI.Visible = true;
 
                 int i = 0;
-                float scalar = (DiceMiniGame.PLAYER_SPACING * (owner.Aliens.Count - 1)) / 2.0f;
+                float totalOffset = (DiceMiniGame.PLAYER_SPACING * (owner.Aliens.Count - 1)) / 2.0f;
 
                 foreach (Alien alien in owner.Aliens)
                 {
@@ -34,7 +34,7 @@ namespace BRARATIA
                
                     if (diceAlien != null)
                     {
-                        diceAlien.Position = new Microsoft.Xna.Framework.Vector3(i * DiceMiniGame.PLAYER_SPACING - scalar, 0.0f, DiceMiniGame.PLAYER_DEPTH);
+                        diceAlien.Position = new Microsoft.Xna.Framework.Vector3(i * DiceMiniGame.PLAYER_SPACING - totalOffset, 0.0f, DiceMiniGame.PLAYER_DEPTH);
                         diceAlien.Direction = Microsoft.Xna.Framework.Vector3.Backward;
 
                         if (diceAlien.Human != null)

@@ -25,17 +25,17 @@ namespace BRARATIA
 
             if (manager != null)
             {
-                bool[] openActions = new bool[4];
-                openActions[0] = manager.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Tap;
-                openActions[1] = manager.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Tap;
-                openActions[2] = manager.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Tap;
-                openActions[3] = manager.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Tap;
+                bool[] pressedActions = new bool[MainScreen.MAX_PLAYERS];
+                pressedActions[0] = manager.GetActionState(MainScreen.Action1Handle) == InputManager.ActionState.Tap;
+                pressedActions[1] = manager.GetActionState(MainScreen.Action2Handle) == InputManager.ActionState.Tap;
+                pressedActions[2] = manager.GetActionState(MainScreen.Action3Handle) == InputManager.ActionState.Tap;
+                pressedActions[3] = manager.GetActionState(MainScreen.Action4Handle) == InputManager.ActionState.Tap;
 
-                bool anyActivated = openActions[0] || openActions[1] || openActions[2] || openActions[3];
+                bool anyActivated = pressedActions[0] || pressedActions[1] || pressedActions[2] || pressedActions[3];
 
-                for (int i = 0; i < openActions.Length; ++i)
+                for (int i = 0; i < pressedActions.Length; ++i)
                 {
-                    if (openActions[i])
+                    if (pressedActions[i])
                     {
                         owner.PlayerInfo[i].Active = !owner.PlayerInfo[i].Active;
                         if (owner.PlayerInfo[i].Active)

@@ -49,17 +49,17 @@ namespace BRARATIA
 
             owner.PlayerLabelsUI.Visible = true;
 
-            for (int i = 0; i < 4; ++i )
+            for (int i = 0; i < MainScreen.MAX_PLAYERS; ++i )
             {
                 owner.PlayerLabelsUI.UIElements[i].Visible = owner.PlayerInfo[i].Active;
                 owner.PlayerLabelsUI.UIElements[i].Caption = owner.PlayerInfo[i].Score.ToString(); 
             }
 
-            if (owner.PlayerInfo[m_Winner].Score >= 2)
+            if (owner.PlayerInfo[m_Winner].Score >= MainScreen.WINNING_SCORE)
             {
                 owner.WinnerUI.Visible = true;
 
-                owner.WinnerUI.UIElements[0].Caption = "P" + ((int)m_Winner + 1) + " Wins!";
+                owner.WinnerUI.UIElements[0].Caption = "P" + (m_Winner + 1) + " Wins!";
             }
         }
 
@@ -68,7 +68,7 @@ namespace BRARATIA
             if (m_DelayTimer.Update(elapsedTime))
             {
 
-                if (owner.PlayerInfo[m_Winner].Score >= 2)
+                if (owner.PlayerInfo[m_Winner].Score >= MainScreen.WINNING_SCORE)
                 {
                     if (m_GameOverTimer.Update(elapsedTime))
                     {
@@ -99,7 +99,7 @@ namespace BRARATIA
                 owner.ResultScreenUI.Visible = false;
             }
 
-            for(int i = 0; i < 4; ++i)
+            for(int i = 0; i < MainScreen.MAX_PLAYERS; ++i)
             {
                 owner.PlayerLabelsUI.UIElements[i].Caption = owner.PlayerLabelsUI.UIElementDescs[i].Caption; 
             }

@@ -131,8 +131,7 @@ namespace BRARATIA
             //Have to multiply elapsedTime because framerate affects the alien's speed
             float turnAmount = (Clockwise ? TURN_SPEED * elapsedTime : -TURN_SPEED * elapsedTime);
             m_angle = MathHelper.WrapAngle(m_angle + turnAmount);
-            Vector3 dir = Vector3.Transform(Vector3.Backward, Matrix.CreateRotationY(m_angle));
-            Direction = dir;
+            Direction = Vector3.Transform(Vector3.Backward, Matrix.CreateRotationY(m_angle));
             Velocity = Direction * RUN_SPEED * elapsedTime;
             DoQuickWorldCollision();
         }

@@ -85,7 +85,7 @@ namespace BRARATIA
 
         public override void AddPlayer(int playerNumber, Handle actionHandle, bool AI)
         {
-            if (m_Aliens.Count == 4 || playerNumber >= 4)
+            if (m_Aliens.Count == MAX_ALIENS || playerNumber >= MAX_ALIENS)
             {
                 throw new InvalidOperationException("Max players allowed is 4");
             }
@@ -115,18 +115,16 @@ namespace BRARATIA
                 };
 
                 TrafficVehicle vehicle = (TrafficVehicle)Root.Instance.EntityManager.CreateEntity(types[Root.Instance.Random.Next(0, types.Length)]);
-                int newLane = 0;
                 int lane;
                 do
                 {
                     lane = Root.Instance.Random.Next(0, lanes.Length);
-                    newLane = lane;
                 } while (lane == m_lastLane);
 
-                float zLane = lanes[newLane];
+                float zLane = lanes[lane];
                 vehicle.End = zLane > 0 ? TrafficMiniGame.LANE_END : -TrafficMiniGame.LANE_END;
                 vehicle.Position = new Vector3(-vehicle.End, ALIEN_HEIGHT, zLane);
-                m_lastLane = newLane;
+                m_lastLane = lane;
 
                 vehicle.Initialize();
                 Vehicles.Add(vehicle);
@@ -262,7 +260,7 @@ namespace BRARATIA
         {
             TrafficMiniGame trafficMiniGame = owner as TrafficMiniGame;
 
-            UISet[] P = 
+            UISet[] playerScores = 
             {
                 trafficMiniGame.P1ScoreUI,
                 trafficMiniGame.P2ScoreUI,
@@ -280,8 +278,8 @@ namespace BRARATIA
                 }
 
                 int score = Math.Max(TrafficMiniGame.MAX_SCORE - alien.Score, 0);
-                P[alien.PlayerNumber].Visible = true;
-                P[alien.PlayerNumber].UIElements[0].Caption = "" + score;
+                playerScores[alien.PlayerNumber].Visible = true;
+                playerScores[alien.PlayerNumber].UIElements[0].Caption = "" + score;
             }
 
             if (bEnd)
