@@ -22,20 +22,20 @@ namespace GarroZa
         protected static Dictionary<String, Handle> s_handles = new Dictionary<String, Handle>();
         public static Handle GetHandle(String name)
         {
-            Handle Result = null;
+            Handle result = null;
             if (name != null && name != "")
             {
                 try
                 {
-                    Result = s_handles[name];
+                    result = s_handles[name];
                 }
                 catch (KeyNotFoundException)
                 {
-                    Result = new Handle(name);
-                    s_handles[name] = Result;
+                    result = new Handle(name);
+                    s_handles[name] = result;
                 }
             }
-            return Result;
+            return result;
         }
     }
 }

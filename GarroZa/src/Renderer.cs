@@ -563,8 +563,6 @@ namespace GarroZa
         /// </summary>
         protected RenderTarget2D CreateRenderTarget(int width, int height, MultiSampleType msType, int msQuality)
         {
-            RenderTarget2D renderTarget = null;
-
             SurfaceFormat format = SurfaceFormat.Color;
             if (!GraphicsAdapter.DefaultAdapter.CheckDeviceFormat(
                     DeviceType.Hardware,
@@ -587,9 +585,7 @@ namespace GarroZa
                 msQuality = 0;
             }
 
-            renderTarget = new RenderTarget2D(m_deviceManager.GraphicsDevice, width, height, 1, format, msType, msQuality, RenderTargetUsage.DiscardContents);
-
-            return renderTarget;
+            return new RenderTarget2D(m_deviceManager.GraphicsDevice, width, height, 1, format, msType, msQuality, RenderTargetUsage.DiscardContents);
         }
 
         /// <summary>
@@ -631,9 +627,9 @@ namespace GarroZa
             // Update the camera to refresh its matrices
             CurrentCamera.Update();
 
-            foreach (IRenderable renderer in renderList)
+            foreach (IRenderable renderable in renderList)
             {
-                RenderEntry entry = renderer.Render(elapsedTime);
+                RenderEntry entry = renderable.Render(elapsedTime);
                 if (entry != null)
                 {
                     foreach (string effectName in entry.Effects)
@@ -861,9 +857,9 @@ namespace GarroZa
                 totalPoints.AddRange(boundingBox.Points);
             }
 
-            foreach (RenderEntry shadowCaster in shadowReceivers)
+            foreach (RenderEntry shadowReceiver in shadowReceivers)
             {
-                BoundingBox boundingBox = BoundingBox.Transform(shadowCaster.TransformedBoundingBox, CurrentCamera.ViewMatrix * CurrentCamera.ProjectionMatrix);
+                BoundingBox boundingBox = BoundingBox.Transform(shadowReceiver.TransformedBoundingBox, CurrentCamera.ViewMatrix * CurrentCamera.ProjectionMatrix);
                 totalPoints.AddRange(boundingBox.Points);
             }
 
@@ -1182,7 +1178,7 @@ namespace GarroZa
                     m_WorldView.SetValue(entry.Transforms[i] * CurrentCamera.ViewMatrix);
                     m_WorldViewProj.SetValue(entry.Transforms[i] * CurrentCamera.ViewMatrix * CurrentCamera.ProjectionMatrix);
 
-                    if ((object)lastTexture != (object)entry.Textures[i])
+                    if (lastTexture != entry.Textures[i])
                     {
                         m_ToonBaseTexture.SetValue(entry.Textures[i]);
                         lastTexture = entry.Textures[i];
@@ -1237,7 +1233,7 @@ namespace GarroZa
                     m_WorldViewProj.SetValue(entry.Transforms[i] * CurrentCamera.ViewMatrix * CurrentCamera.ProjectionMatrix);
                     m_Bones.SetValue(entry.SkinningTransforms);
 
-                    if ((object)lastTexture != (object)entry.Textures[i])
+                    if (lastTexture != entry.Textures[i])
                     {
                         m_ToonBaseTexture.SetValue(entry.Textures[i]);
                         lastTexture = entry.Textures[i];
@@ -1550,7 +1546,7 @@ namespace GarroZa
                     m_WorldView.SetValue(entry.Scale * entry.Rotation * localMatrix * CurrentCamera.ViewMatrix);
                     m_WorldViewProj.SetValue(entry.Scale * entry.Rotation * localMatrix * CurrentCamera.ViewMatrix * CurrentCamera.ProjectionMatrix);
 
-                    if ((object)entry.Textures[0] != (object)lastTexture)
+                    if (entry.Textures[0] != lastTexture)
                     {
                         m_ParticleBaseTexture.SetValue(entry.Textures[0]);
                         lastTexture = entry.Textures[0];

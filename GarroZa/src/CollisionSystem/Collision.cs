@@ -116,8 +116,8 @@ namespace GarroZa
         {
             Vector3 center = (box.Min + box.Max) * 0.5f;
 
-            float ex = (box.Max.Y - box.Min.Y) * 0.5f;
-            float ey = (box.Max.Z - box.Min.Z) * 0.5f;
+            float extentY = (box.Max.Y - box.Min.Y) * 0.5f;
+            float extentZ = (box.Max.Z - box.Min.Z) * 0.5f;
 
             Vector3 v0 = tri.V0.Position - center;
             Vector3 v1 = tri.V1.Position - center;
@@ -128,7 +128,7 @@ namespace GarroZa
             float p0 = v0.Z * v1.Y - v0.Y * v1.Z;
             float p2 = v2.Z * (v1.Y - v0.Y) - v2.Y * (v1.Z - v0.Z);
 
-            float r = ex * Math.Abs(f0.Z) + ey * Math.Abs(f0.Y);
+            float r = extentY * Math.Abs(f0.Z) + extentZ * Math.Abs(f0.Y);
 
             if (Math.Max(-Math.Max(p0, p2), Math.Min(p0, p2)) > r)
             {
@@ -160,11 +160,10 @@ namespace GarroZa
             result.Position = sphere.Center;
             result.Embedded = false;
 
-            Plane testPlane = new Plane(plane.Normal, plane.D);
 
             float sepDist = Vector3.Dot(plane.Normal, sphere.Center) - plane.D;
 
-            float speed = Vector3.Dot(testPlane.Normal, velocity);
+            float speed = Vector3.Dot(plane.Normal, velocity);
 
             if (speed > 0 || (speed == 0 && Math.Abs(sepDist) > sphere.Radius))
             {
@@ -176,7 +175,7 @@ namespace GarroZa
             {
                 //sphere starts embedded in plane
                 result.Time = 0.0f;
-                result.ContactPosition = sphere.Center - testPlane.Normal * sphere.Radius;
+                result.ContactPosition = sphere.Center - plane.Normal * sphere.Radius;
                 result.Embedded = true;
                 return result;
             }
@@ -188,7 +187,7 @@ namespace GarroZa
 
             result.Position = sphere.Center + (result.Time - EPSILON) * velocity;
 
-            result.ContactPosition = result.Position - testPlane.Normal * sphere.Radius;
+            result.ContactPosition = result.Position - plane.Normal * sphere.Radius;
 
             return result;
         }
@@ -216,7 +215,7 @@ namespace GarroZa
                 return result;
             }
 
-            float point, distance;
+            float closestDistanceSq, distance;
 
             //otherwise
             //check if point is within triangle
@@ -230,21 +229,21 @@ namespace GarroZa
                 //no? ok, find closest point
                 triPoint = tri.V0.Position;
 
-                point = Vector3.DistanceSquared(tri.V0.Position, planeResult.Position);
+                closestDistanceSq = Vector3.DistanceSquared(tri.V0.Position, planeResult.Position);
 
                 distance = Vector3.DistanceSquared(tri.V1.Position, planeResult.Position);
 
-                if (distance < point)
+                if (distance < closestDistanceSq)
                 {
-                    point = distance;
+                    closestDistanceSq = distance;
                     triPoint = tri.V1.Position;
                 }
 
                 distance = Vector3.DistanceSquared(tri.V2.Position, planeResult.Position);
 
-                if (distance < point)
+                if (distance < closestDistanceSq)
                 {
-                    point = distance;
+                    closestDistanceSq = distance;
                     triPoint = tri.V2.Position;
                 }
             }
@@ -339,12 +338,12 @@ namespace GarroZa
                 float[] velocities = new float[3] { relative.X, relative.Y, relative.Z };
 
                 //flag is used to determine if boxes are stationary and non-intersecting
-                bool check = relative != Vector3.Zero;
+                bool mayIntersect = relative != Vector3.Zero;
 
                 for (int i = 0; i < 3; i++)
                 {
                     //make sure the boxes are actually moving
-                    if (check)
+                    if (mayIntersect)
                     {
                         //if the box is moving in a negative direction and if the end of
                         //aabb1 is less than that of aabb0
@@ -353,7 +352,7 @@ namespace GarroZa
                         {
                             if (aabb1Maxs[i] < aabb0Mins[i])
                             {
-                                check = false;
+                                mayIntersect = false;
                             }
 
                             //if start of aabb1 is less end of aabb0, update the value
@@ -375,7 +374,7 @@ namespace GarroZa
                         {
                             if (aabb1Mins[i] > aabb0Maxs[i])
                             {
-                                check = false;
+                                mayIntersect = false;
                             }
 
                             if (aabb1Maxs[i] < aabb0Mins[i])
@@ -391,12 +390,12 @@ namespace GarroZa
 
                         if (tNear > tFar)
                         {
-                            check = false;
+                            mayIntersect = false;
                         }
                     }
                 }
 
-                if (check)
+                if (mayIntersect)
                 {
                     results[0].Time = results[1].Time = tNear;
                     results[0].Position = position0 + velocity0 * tNear;
@@ -586,8 +585,7 @@ namespace GarroZa
         }
         public CollisionResult IntersectRayBox(Ray ray, BoundingBox box)
         {
-            CollisionResult result = new CollisionResult();
-            return result;
+            return new CollisionResult();
         }
         public bool TestSphereBox(CollisionSphere sphere, BoundingBox box)
         {
@@ -701,10 +699,10 @@ namespace GarroZa
                                               Terrain.Heights[(int)Math.Ceiling(sphere.Center.X), (int)Math.Floor(sphere.Center.Z)],
                                               Terrain.Heights[(int)Math.Floor(sphere.Center.X), (int)Math.Ceiling(sphere.Center.Z)] };
 
-                            var first = new Vector2(heights[1] - heights[0], heights[2] - heights[0]);
-                            var second = new Vector2(sphere.Center.X - (float)Math.Floor(sphere.Center.X), sphere.Center.Z - (float)Math.Floor(sphere.Center.Z));
+                            var slope = new Vector2(heights[1] - heights[0], heights[2] - heights[0]);
+                            var fraction = new Vector2(sphere.Center.X - (float)Math.Floor(sphere.Center.X), sphere.Center.Z - (float)Math.Floor(sphere.Center.Z));
 
-                            float height = heights[0] + second.X * first.X + second.Y * first.Y;
+                            float height = heights[0] + fraction.X * slope.X + fraction.Y * slope.Y;
 
                             if (bottom < height)
                             {
@@ -743,19 +741,19 @@ namespace GarroZa
                             BoundingBox box = new BoundingBox(entity.TransformedBoundingBox);
                             BoundingBox sweptBox = new BoundingBox();
 
-                            Vector3 expand = (box.Max - box.Min) * 0.5f;
+                            Vector3 halfExtent = (box.Max - box.Min) * 0.5f;
 
-                            sweptBox.Set(entity.Position + velocity - expand, entity.Position + velocity + expand);
+                            sweptBox.Set(entity.Position + velocity - halfExtent, entity.Position + velocity + halfExtent);
 
-                            Vector3 correctPoint = box.Min + expand;
+                            Vector3 boxCenter = box.Min + halfExtent;
 
-                            bool testTriangle = false;
-                            CollisionResult smallTriResult = new CollisionResult();
-                            CollisionResult worldResult = smallTriResult;
+                            bool hitFound = false;
+                            CollisionResult triResult = new CollisionResult();
+                            CollisionResult worldResult = triResult;
                             Triangle triangle = new Triangle();
 
                             m_potentialColliders.Clear();
-                            m_combinedBox.Set(box.Min, box.Max, entity.Position + velocity - expand, entity.Position + velocity + expand);
+                            m_combinedBox.Set(box.Min, box.Max, entity.Position + velocity - halfExtent, entity.Position + velocity + halfExtent);
 
                             foreach (var tri in LevelCollision)
                             {
@@ -767,82 +765,82 @@ namespace GarroZa
 
                             foreach (var tri in m_potentialColliders)
                             {
-                                Vector3 gum = Vector3.Zero;
-                                Vector3 gum2 = Vector3.Zero;
+                                Vector3 spherePoint = Vector3.Zero;
+                                Vector3 triPoint = Vector3.Zero;
 
                                 switch (entity.CollisionTest)
                                 {
                                     case CollisionTest.Box_Static:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectBoxTriangle(
                                                 box,
-                                                correctPoint,
+                                                boxCenter,
                                                 Vector3.Zero,
                                                 tri);
                                         break;
                                     case CollisionTest.Sphere_Static:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectSphereTriangle(
                                                 sphere,
                                                 tri,
                                                 Vector3.Zero,
-                                                ref gum,
-                                                ref gum2);
+                                                ref spherePoint,
+                                                ref triPoint);
                                         break;
                                     case CollisionTest.Point_Static:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectSphereTriangle(
                                                 sphere,
                                                 tri,
                                                 Vector3.Zero,
-                                                ref gum,
-                                                ref gum2);
+                                                ref spherePoint,
+                                                ref triPoint);
                                         break;
                                     case CollisionTest.Box:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectBoxTriangle(
                                                 box,
-                                                correctPoint,
+                                                boxCenter,
                                                 velocity,
                                                 tri);
                                         break;
                                     case CollisionTest.Sphere:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectSphereTriangle(
                                                 sphere,
                                                 tri,
                                                 velocity,
-                                                ref gum,
-                                                ref gum2);
+                                                ref spherePoint,
+                                                ref triPoint);
                                         break;
                                     case CollisionTest.Point:
-                                        smallTriResult =
+                                        triResult =
                                             IntersectSphereTriangle(
                                                 sphere,
                                                 tri,
                                                 velocity,
-                                                ref gum,
-                                                ref gum2);
+                                                ref spherePoint,
+                                                ref triPoint);
                                         break;
                                 }
 
-                                if (smallTriResult.Time >= 0 && smallTriResult.Time <= 1)
+                                if (triResult.Time >= 0 && triResult.Time <= 1)
                                 {
-                                    if (smallTriResult.Time <= worldResult.Time || !testTriangle)
+                                    if (triResult.Time <= worldResult.Time || !hitFound)
                                     {
-                                        worldResult = smallTriResult;
+                                        worldResult = triResult;
                                         triangle = tri;
                                     }
-                                    testTriangle = true;
+                                    hitFound = true;
 
-                                    if (smallTriResult.Embedded)
+                                    if (triResult.Embedded)
                                     {
                                         break;
                                     }
                                 }
                             }
 
-                            if (testTriangle)
+                            if (hitFound)
                             {
                                 var correctResultPosition = entity.Position;
                                 if (entity.CollisionTest == CollisionTest.Box)
@@ -872,21 +870,20 @@ namespace GarroZa
                                     var contactPosition = worldResult.ContactPosition;
 
                                     var ray = new Ray(correctResultPosition, velocity);
-                                    var destination = contactPosition;
                                     var t = IntersectRayPlane(ray, triangle.Plane);
                                     
-                                    var newPosition = destination + (1 - worldResult.Time - EPSILON) * ray.Direction;
+                                    var newPosition = contactPosition + (1 - worldResult.Time - EPSILON) * ray.Direction;
 
-                                    var cledge = new Plane(contactPosition - worldResult.Position, 0);
-                                    cledge.Normal.Normalize();
-                                    cledge.D = Vector3.Dot(contactPosition, cledge.Normal);
+                                    var contactPlane = new Plane(contactPosition - worldResult.Position, 0);
+                                    contactPlane.Normal.Normalize();
+                                    contactPlane.D = Vector3.Dot(contactPosition, contactPlane.Normal);
 
-                                    var find = IntersectRayPlane(new Ray(newPosition, cledge.Normal), cledge);
-                                    if (Math.Abs(find.Time) > EPSILON)
+                                    var planeHit = IntersectRayPlane(new Ray(newPosition, contactPlane.Normal), contactPlane);
+                                    if (Math.Abs(planeHit.Time) > EPSILON)
                                     {
-                                        cledge.Normal = (Vector3.Normalize(cledge.Normal)) * find.Time;
+                                        contactPlane.Normal = (Vector3.Normalize(contactPlane.Normal)) * planeHit.Time;
 
-                                        var c = newPosition + cledge.Normal;
+                                        var c = newPosition + contactPlane.Normal;
                                         entity.Velocity = c - contactPosition;
                                     }
                                 } 

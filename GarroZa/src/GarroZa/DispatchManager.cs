@@ -11,7 +11,7 @@ namespace GarroZa
         protected int m_senderID;
         protected int m_receiverID;
         protected Handle m_messageHandle;
-        protected long m_delay;
+        protected long m_dueTime;
         protected object m_extraData;
 
         public int SenderID
@@ -29,9 +29,9 @@ namespace GarroZa
             get { return m_messageHandle; }
         }
 
-        public long Delay
+        public long DueTime
         {
-            get { return m_delay; }
+            get { return m_dueTime; }
         }
 
         public object ExtraData
@@ -39,12 +39,12 @@ namespace GarroZa
             get { return m_extraData; }
         }
 
-        public Message(int senderID, int receiverID, Handle messageHandle, long delay, object extraData)
+        public Message(int senderID, int receiverID, Handle messageHandle, long dueTime, object extraData)
         {
             m_senderID = senderID;
             m_receiverID = receiverID;
             m_messageHandle = messageHandle;
-            m_delay = delay;
+            m_dueTime = dueTime;
             m_extraData = extraData;
         }
     }
@@ -62,10 +62,10 @@ namespace GarroZa
         {
             m_SentMessages.Clear();
 
-            long tickDur = DateTime.Now.Ticks;
+            long now = DateTime.Now.Ticks;
             foreach (Message message in m_Messages.ToArray())
             {
-                if (message.Delay < tickDur)
+                if (message.DueTime < now)
                 {
                     Entity receiver = Root.Instance.EntityManager.GetEntityByID(message.ReceiverID);
                     if (receiver != null)

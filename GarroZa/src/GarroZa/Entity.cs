@@ -277,9 +277,9 @@ namespace GarroZa
             if (CalculateOrientation)
             {
                 Vector3 front = Vector3.Normalize(Direction);
-                Vector3 jump =
+                Vector3 up =
                     front == Vector3.Up || front == Vector3.Down ? Vector3.Right : Vector3.Up;
-                Vector3 right = Vector3.Normalize(Vector3.Cross(front, jump));
+                Vector3 right = Vector3.Normalize(Vector3.Cross(front, up));
                 Vector3 top = Vector3.Normalize(Vector3.Cross(right, front));
                 Orientation = Matrix.CreateWorld(Vector3.Zero, front, top);
             }

@@ -64,11 +64,11 @@ namespace GarroZa
         public Entity GetEntityByID(int id)
         {
             Entity entity = null;
-            foreach (Entity entiD in m_entities)
+            foreach (Entity candidate in m_entities)
             {
-                if (entiD.ID == id)
+                if (candidate.ID == id)
                 {
-                    entity = entiD;
+                    entity = candidate;
                     break;
                 }
             }
@@ -95,9 +95,9 @@ namespace GarroZa
 
             if (entry.Models != null)
             {
-                foreach (EntityCatalogModel effectModel in entry.Models)
+                foreach (EntityCatalogModel model in entry.Models)
                 {
-                    models.Add(Root.Instance.ResourceManager.GetModel(effectModel.Name));
+                    models.Add(Root.Instance.ResourceManager.GetModel(model.Name));
                 }
             }
             if (entry.Textures != null)

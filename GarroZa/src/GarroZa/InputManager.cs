@@ -447,7 +447,7 @@ namespace GarroZa
 			gamePad[(int)PlayerIndex.Four] = GamePad.GetState(PlayerIndex.Four);
 
 			// copy keyboards
-			KeyboardState KeyState = Keyboard.GetState();
+			KeyboardState keyState = Keyboard.GetState();
 			// if the first player's Xbox gamepad is connected, and we've enabled it,
 			// do the following
 			if (gamePad[(int)PlayerIndex.One].IsConnected && UseGamepad)
@@ -490,13 +490,13 @@ namespace GarroZa
 			}
 			// regardless, if gamepad or mouse/keyboard is used for movement,
 			// check if W, A, S, D are pressed... and set movement accordingly
-			if (KeyState.IsKeyDown(Keys.W))
+			if (keyState.IsKeyDown(Keys.W))
 				moveY = 1f;
-			else if (KeyState.IsKeyDown(Keys.S))
+			else if (keyState.IsKeyDown(Keys.S))
 				moveY = -1f;
-			if (KeyState.IsKeyDown(Keys.A))
+			if (keyState.IsKeyDown(Keys.A))
 				moveX = -1f;
-			else if (KeyState.IsKeyDown(Keys.D))
+			else if (keyState.IsKeyDown(Keys.D))
 				moveX = 1f;
 			// reset zoom variable
 			zoom = 0f;
@@ -518,9 +518,9 @@ namespace GarroZa
 				{
 					Keys key = m_actionKeyMap[action];
 
-					if (KeyState.IsKeyDown(key))
+					if (keyState.IsKeyDown(key))
 					    actionState = ActionState.Hold;
-					else if (KeyState.IsKeyUp(key) && keyboardOld.IsKeyDown(key))
+					else if (keyState.IsKeyUp(key) && keyboardOld.IsKeyDown(key))
 					    actionState = ActionState.Tap;
 				}
 				if (m_actionMouseMap.ContainsKey(action))
@@ -557,7 +557,7 @@ namespace GarroZa
 			for (int i = 0; i < 4; ++i) 
 				gamePadOld[i] = gamePad[i];
 			mouseOld = msCurr;
-			keyboardOld = KeyState;
+			keyboardOld = keyState;
 		}
 		/// <summary>
 		/// Sets the mouse position.

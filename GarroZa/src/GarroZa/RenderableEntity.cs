@@ -102,8 +102,8 @@ namespace GarroZa
                         }
 
                         // Get bounding sphere
-                        Vector4 boundingSphere = Markers[Handle.GetHandle(markerBoundingSphere)];
-                        CollisionSphere sphere = new CollisionSphere(new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z), boundingSphere.W);
+                        Vector4 marker = Markers[Handle.GetHandle(markerBoundingSphere)];
+                        CollisionSphere sphere = new CollisionSphere(new Vector3(marker.X, marker.Y, marker.Z), marker.W);
                         if (count > 0)
                         {
                             // A compound entity's sphere holds the spheres of all its models:
@@ -148,10 +148,10 @@ namespace GarroZa
                         }
 
                         // Get bounding box
-                        boundingSphere = Markers[Handle.GetHandle(markerBoundingMin)];
-                        min = new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z);
-                        boundingSphere = Markers[Handle.GetHandle(markerBoundingMax)];
-                        max = new Vector3(boundingSphere.X, boundingSphere.Y, boundingSphere.Z);
+                        marker = Markers[Handle.GetHandle(markerBoundingMin)];
+                        min = new Vector3(marker.X, marker.Y, marker.Z);
+                        marker = Markers[Handle.GetHandle(markerBoundingMax)];
+                        max = new Vector3(marker.X, marker.Y, marker.Z);
 
                         // A compound entity's box holds the boxes of all its models
                         m_boundBox.Set(count > 1 ? new Vector3[] { min, max, m_boundBox.Min, m_boundBox.Max } : new Vector3[] { min, max });
@@ -261,7 +261,7 @@ namespace GarroZa
             // Update skinning transforms if have skinning data.
             if (SkinningData != null && m_AnimationPlayer != null && m_CurrentClip != null && !m_AnimationPaused)
             {
-                m_AnimationPlayer.Update(new TimeSpan((int)(elapsedTime * 10000000)), true, Matrix.Identity);
+                m_AnimationPlayer.Update(new TimeSpan((int)(elapsedTime * TimeSpan.TicksPerSecond)), true, Matrix.Identity);
                 m_RenderEntry.SkinningTransforms = m_AnimationPlayer.GetSkinTransforms();
             }
 

@@ -264,10 +264,10 @@ namespace GarroZa
             }
             catch (System.Collections.Generic.KeyNotFoundException e)
             {
-                XmlSerializer input = new XmlSerializer(typeof(UICollection));
-                using (TextReader output = new StreamReader(handle.Name))
+                XmlSerializer serializer = new XmlSerializer(typeof(UICollection));
+                using (TextReader reader = new StreamReader(handle.Name))
                 {
-                    result = (UICollection)input.Deserialize(output);
+                    result = (UICollection)serializer.Deserialize(reader);
                 }
 
                 LoadUICollection(result);

@@ -124,9 +124,9 @@ namespace GarroZa
 
             for (uint i = 0; i < numberOfFrustums; ++i)
             {
-                float if_ = (float)(i + 1) / numberOfFrustums;
-                float log = near * (float)Math.Pow(far / near, if_);
-                float uniform = near + (far - near) * if_;
+                float splitFraction = (float)(i + 1) / numberOfFrustums;
+                float log = near * (float)Math.Pow(far / near, splitFraction);
+                float uniform = near + (far - near) * splitFraction;
                 if (i < numberOfFrustums - 1)
                 {
                     m_SplitDepths[i] = lambda * log + (1.0f - lambda) * uniform;

@@ -93,9 +93,9 @@ namespace GarroZa
 
             foreach (EntityDesc entity in levelData.Entities)
             {
-                Entity temp = Root.Instance.EntityManager.CreateEntity(entity.Name);
-                if (temp != null)
-                    temp.Position = entity.Position;
+                Entity newEntity = Root.Instance.EntityManager.CreateEntity(entity.Name);
+                if (newEntity != null)
+                    newEntity.Position = entity.Position;
             }
 
             Root.Instance.Collision.LevelCollision = m_collisionGeometry;
