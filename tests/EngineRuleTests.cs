@@ -10,7 +10,7 @@ using Xunit;
 namespace BRARATIA.Tests
 {
     /// <summary>
-    /// The engine rules the jobs rest on: state machines, timers, input edges, animation clips, collision and spawning.
+    /// The engine rules the game rests on: state machines, timers, animation clips, collision, spawning and messages.
     /// </summary>
     public class EngineRuleTests
     {

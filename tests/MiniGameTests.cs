@@ -68,7 +68,7 @@ namespace BRARATIA.Tests
                 BeamMiniGame game = (BeamMiniGame)Start(s, s.MainScreen.BeamGameHandle);
                 BeamAlien player = (BeamAlien)game.Aliens[0];
                 Vector3 start = player.Position;
-                for (int i = 0; i < 60; ++i)
+                for (int i = 0; i < GameSession.FramesPerSecond; ++i)
                 {
                     Keyboard.Type(Keys.Space);
                     s.Step(1);
@@ -105,7 +105,7 @@ namespace BRARATIA.Tests
                     ai.AISeekTarget = cow.Active ? cow : game.Targets.OfType<BeamHuman>().FirstOrDefault(h => h.Active && h.Beamable) ?? ai.AISeekTarget;
                     return cowScored && humanScored;
                 }, 60));
-                Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
+                Assert.EndsWith("P2 | " + (BeamMiniGame.MAX_SCORE - ai.Score), s.Screen);
                 Assert.True(beamShown);
 
                 // the still human saucer beams up what walks under it, and may get to 10 first
@@ -133,7 +133,7 @@ namespace BRARATIA.Tests
                 TrafficAlien ai = (TrafficAlien)game.Aliens[1];
                 Assert.True(s.Until(() => ai.Score > 0, 60));
                 Assert.Contains(game.Vehicles, v => !v.EnableCollision);
-                Assert.EndsWith("P2 | " + (10 - ai.Score), s.Screen);
+                Assert.EndsWith("P2 | " + (TrafficMiniGame.MAX_SCORE - ai.Score), s.Screen);
 
                 // the human runs into cars too, and may get to 10 first
                 int winner = PlayToResults(s, 300);

@@ -120,7 +120,7 @@ namespace Microsoft.Xna.Framework.Input
                 }
                 else if (Enum.IsDefined(typeof(Keys), (int)info.Key))
                 {
-                    Type((Keys)(int)info.Key);
+                    Type((Keys)info.Key);
                 }
             }
         }
